@@ -1,14 +1,13 @@
 using AsyncAwaitBestPractices;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Diagnostics;
+using MQTTnet.Diagnostics.Logger;
 using MQTTnet.Exceptions;
 using MQTTnet.Extensions.ManagedClient;
 using MQTTnet.Packets;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using Sarah;
-using Sarah.Models;
+using System.Buffers;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Reflection;
@@ -275,7 +274,8 @@ internal class PayZenvafenMQTTClient : IDisposable
 
     private Task MqttClient_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs arg)
     {
-        var segment = arg.ApplicationMessage.PayloadSegment;
+        var payload = arg.ApplicationMessage.Payload;
+        var segment = payload.IsEmpty ? default : new ArraySegment<byte>(payload.ToArray());
 
         // An empty payload may have no backing array; such messages are dropped without logging.
         if (segment.Array is null)

@@ -1,0 +1,31 @@
+// Stand-in for the maker's utility library (Tools.ComponentModel): a description read from a resource class.
+using System.ComponentModel;
+using System.Reflection;
+using System.Resources;
+
+namespace Tools.ComponentModel;
+
+[AttributeUsage(AttributeTargets.All)]
+public class LocalizedDescriptionAttribute : DescriptionAttribute
+{
+    public LocalizedDescriptionAttribute(string resourceKey, Type resourceType)
+    {
+        ResourceKey = resourceKey;
+        ResourceType = resourceType;
+    }
+
+    public string ResourceKey { get; }
+
+    public Type ResourceType { get; }
+
+    /// <summary>The text of <see cref="ResourceKey"/> from the ResourceManager of <see cref="ResourceType"/>.</summary>
+    public override string Description
+    {
+        get
+        {
+            var property = ResourceType.GetProperty("ResourceManager", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            var manager = (ResourceManager?)property?.GetValue(null);
+            return manager?.GetString(ResourceKey) ?? ResourceKey;
+        }
+    }
+}
