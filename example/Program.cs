@@ -1,9 +1,12 @@
 // One short example per part: each verb does the host's part and hands the rest to the project's code.
 using System.Globalization;
 using OfflineQRCodeDisplayLib;
+using System.Text;
 using Stubs.Devices.Broker;
+using Stubs.Devices.Woyou;
 using Wrap.Device;
 using Wrap.Devices.PayZenvafen;
+using Wrap.Droid.Services;
 
 var verb = args.Length > 0 ? args[0] : "";
 var rest = args.Skip(1).ToArray();
@@ -59,9 +62,22 @@ switch (verb)
             await client.StopMQTTClient();
             return 0;
         }
+    case "woyou" when rest.Length >= 1:
+        {
+            var device = new WoyouDeviceContext(new WoyouPrinterService());
+            using var printer = new ZenvotraPrinterDroid();
+            printer.Init(device);
+            printer.SendData(Encoding.UTF8.GetBytes(rest[0] + "\n").ToList());
+            printer.DisplayText(rest.ElementAtOrDefault(1) ?? "", rest.ElementAtOrDefault(2) ?? "");
+            Console.WriteLine($"printer {printer.Model} {printer.SerialNo} received: {BitConverter.ToString(device.PrinterService.Printed.ToArray())}");
+            Console.WriteLine($"display shows: {string.Join(" | ", device.PrinterService.DisplayLines)}");
+            Console.WriteLine($"printer status: {printer.GetStatus()}");
+            return 0;
+        }
     default:
         Console.Error.WriteLine("usage: paybysquare IBAN AMOUNT BENEFICIARY [VARIABLE-SYMBOL] | payme IBAN AMOUNT CREDITOR [REFERENCE]");
         Console.Error.WriteLine("       qrpage IBAN AMOUNT CREDITOR OUT.html [PAYBYSQUARE-TEXT] | mqtt END-TO-END-ID [STATUS]");
+        Console.Error.WriteLine("       woyou TEXT [LINE1 LINE2]");
         return 2;
 }
 

@@ -1,4 +1,6 @@
 // Stand-in for the maker's utility library (Tools): the exception that carries a message for the user.
+using System.Diagnostics;
+
 namespace Tools;
 
 public class MessageException : Exception
@@ -10,5 +12,23 @@ public class MessageException : Exception
         ParamName = paramName;
     }
 
+    public MessageException(string message, TraceEventType eventType, bool showDialog) : base(message)
+    {
+        EventType = eventType;
+        ShowDialog = showDialog;
+    }
+
     public string? ParamName { get; }
+
+    /// <summary>How serious the message is.</summary>
+    public TraceEventType EventType { get; } = TraceEventType.Error;
+
+    /// <summary>Whether the host shows the message in a dialog.</summary>
+    public bool ShowDialog { get; } = true;
+
+    /// <summary>Whether the host shows the message as a balloon notification.</summary>
+    public bool ShowBallon { get; set; }
+
+    /// <summary>The level at which the host's own log records the message.</summary>
+    public TraceEventType EventTypeApp { get; set; } = TraceEventType.Error;
 }

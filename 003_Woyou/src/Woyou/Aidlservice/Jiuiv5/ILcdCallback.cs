@@ -1,6 +1,5 @@
 using Android.OS;
 using Android.Runtime;
-using Java.Interop;
 using System;
 using System.Runtime.CompilerServices;
 

@@ -1,25 +1,10 @@
-using Android.Content.Res;
 using Android.OS;
 using Android.Runtime;
-using Java.IO;
 using Java.Lang;
-using Java.Nio;
 using System;
 
 namespace Woyou.Aidlservice.Jiuiv5
 {
-	public interface ICallback : IInterface
-	{      
-		void OnRunResult(bool isSuccess);
-		
-		void OnReturnString(string result);
-		
-		void OnRaiseException(int code, string msg);
-		
-		void OnPrintResult(int code, string msg);
-
-	}
-
 	/// <summary>
 	/// Receiving side for printer-service callbacks. Subclasses implement the four abstract
 	/// handlers, and incoming transactions are dispatched to them.
@@ -234,11 +219,6 @@ namespace Woyou.Aidlservice.Jiuiv5
 namespace Woyou.Aidlservice.Jiuiv5
 {
 
-	public interface ILcdCallback : IInterface
-	{      
-		void OnRunResult(bool show);
-	}
-
 	/// <summary>
 	/// Receiving side for the customer display callback. It carries a single boolean.
 	/// </summary>
@@ -326,11 +306,6 @@ namespace Woyou.Aidlservice.Jiuiv5
 
 namespace Woyou.Aidlservice.Jiuiv5
 {
-	public interface ITax : IInterface
-	{      
-		void OnDataResult(byte[] data);
-	}
-
 	/// <summary>
 	/// Receiving side for tax data delivered as a raw byte array.
 	/// </summary>

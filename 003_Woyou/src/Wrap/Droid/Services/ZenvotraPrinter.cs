@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Woyou.Aidlservice.Jiuiv5;
-using Xamarin.Forms;
 using Task = System.Threading.Tasks.Task;
 
 namespace Wrap.Droid.Services
