@@ -2,11 +2,18 @@
 using System.Globalization;
 using OfflineQRCodeDisplayLib;
 using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using EkasaAuth;
+using EkasaIdentity;
+using Microsoft.Maui.Controls;
+using Stubs.Devices.Maui;
 using Stubs.Devices.Broker;
 using Stubs.Devices.Woyou;
 using Wrap.Device;
 using Wrap.Devices.PayZenvafen;
 using Wrap.Droid.Services;
+using Wrap.Views;
 
 var verb = args.Length > 0 ? args[0] : "";
 var rest = args.Skip(1).ToArray();
@@ -74,11 +81,44 @@ switch (verb)
             Console.WriteLine($"printer status: {printer.GetStatus()}");
             return 0;
         }
+    case "ekasa" when rest.Length >= 1:
+        {
+            using var reader = XmlReader.Create(rest[0]);
+            var identitySerializer = new XmlSerializer(typeof(IdentityData));
+            if (identitySerializer.CanDeserialize(reader))
+            {
+                var identity = (IdentityData)identitySerializer.Deserialize(reader)!;
+                var unit = identity.OrganizationUnit;
+                Console.WriteLine($"DIČ {identity.Dic}, IČO {identity.Ico}, IČ DPH {identity.IcDph}: {identity.CorporateBodyFullName}");
+                Console.WriteLine($"seat: {Address(identity.PhysicalAddress)}");
+                Console.WriteLine($"unit: {unit?.OrganizationUnitName}, {Address(unit?.PhysicalAddress)}; cash register {unit?.CashRegisterCode} ({unit?.CashRegisterType})");
+            }
+            else
+            {
+                var auth = (AuthData)new XmlSerializer(typeof(AuthData)).Deserialize(reader)!;
+                Console.WriteLine($"key store {auth.KeyStoreType}, alias {auth.CertificateAlias}, {auth.Data?.Length} characters of data");
+            }
+            return 0;
+        }
+    case "app":
+        {
+            HeadlessDispatcher.Install();
+            var app = (IApplication)Wrap.MauiProgram.CreateMauiApp().Services.GetService(typeof(IApplication))!;
+            var shell = (Shell)((Window)app.CreateWindow(null!)).Page!;
+            Console.WriteLine($"opened on {shell.CurrentState.Location}");
+            var layout = (Layout)((HomePage)shell.CurrentPage).Content;
+            ((SwipeGestureRecognizer)layout.GestureRecognizers[0]).SendSwiped(layout, SwipeDirection.Right);
+            await Task.Delay(200);
+            Console.WriteLine($"after a swipe right: {shell.CurrentState.Location}");
+            return 0;
+        }
     default:
         Console.Error.WriteLine("usage: paybysquare IBAN AMOUNT BENEFICIARY [VARIABLE-SYMBOL] | payme IBAN AMOUNT CREDITOR [REFERENCE]");
         Console.Error.WriteLine("       qrpage IBAN AMOUNT CREDITOR OUT.html [PAYBYSQUARE-TEXT] | mqtt END-TO-END-ID [STATUS]");
-        Console.Error.WriteLine("       woyou TEXT [LINE1 LINE2]");
+        Console.Error.WriteLine("       woyou TEXT [LINE1 LINE2] | ekasa FILE.xml | app");
         return 2;
 }
+
+static string Address(PhysicalAddress? a) => a == null ? "" : $"{a.StreetName} {a.PropertyRegistrationNumber}/{a.BuildingNumber}, {a.DeliveryAddress?.PostalCode} {a.Municipality}, {a.Country}";
 
 static decimal Amount(string text) => decimal.Parse(text, CultureInfo.InvariantCulture);

@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 using System.Timers;
 using Wrap.ViewModels;
-using CommunityToolkit.Maui.Markup;
 
 namespace Wrap.Views;
 

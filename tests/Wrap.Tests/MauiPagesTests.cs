@@ -1,0 +1,98 @@
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using Stubs.Devices.Maui;
+using Wrap.ViewModels.Sarah;
+using Wrap.Views;
+
+namespace Wrap.Tests;
+
+public class MauiPagesTests
+{
+    public MauiPagesTests()
+    {
+        HeadlessDispatcher.Install();
+    }
+
+    private static T Find<T>(Element root, Func<T, bool>? match = null) where T : Element
+        => root.GetVisualTreeDescendants().OfType<T>().First(e => match?.Invoke(e) ?? true);
+
+    /// <summary>What the platform's gesture handler does on a tap (SendTapped is internal to MAUI).</summary>
+    private static void Tap(View view)
+    {
+        var tap = (TapGestureRecognizer)view.GestureRecognizers[0];
+        var send = typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        send.Invoke(tap, new object?[] { view, null });
+    }
+
+#pragma warning disable CS0618 // Frame is what the home page's tiles are
+    [Fact]
+    public async Task HomePage_TapDimsTheTileAndRestoresIt()
+    {
+        var page = new HomePage();
+        var tile = Find<Frame>(page);
+        var original = tile.BackgroundColor;
+
+        Tap(tile);
+
+        Assert.Equal(0.5f, tile.BackgroundColor.Alpha);
+        await Task.Delay(500);
+        Assert.Equal(original, tile.BackgroundColor);
+    }
+
+    [Fact]
+    public async Task HomePage_TapWithoutRouteIsIgnored_AndUnsetColourIsRestored()
+    {
+        var page = new HomePage();
+        var tile = Find<Frame>(page, f => f.BackgroundColor == null);
+        var routed = Find<Frame>(page, f => f.BackgroundColor != null);
+
+        Tap(tile);
+        await Task.Delay(500);
+        Assert.Null(tile.BackgroundColor);
+
+        ((TapGestureRecognizer)routed.GestureRecognizers[0]).CommandParameter = " ";
+        var colour = routed.BackgroundColor;
+        Tap(routed);
+        Assert.Equal(colour, routed.BackgroundColor);
+    }
+#pragma warning restore CS0618
+
+    [Fact]
+    public async Task HomePage_SwipeRightGoesToStartPage()
+    {
+        var app = (Application)MauiProgram.CreateMauiApp().Services.GetService(typeof(IApplication))!;
+        var window = (Window)((IApplication)app).CreateWindow(null!);
+        var shell = (Shell)window.Page!;
+        Assert.Equal("//HomePage", shell.CurrentState.Location.OriginalString);
+        var home = (HomePage)shell.CurrentPage;
+        var layout = (Layout)home.Content;
+
+        ((SwipeGestureRecognizer)layout.GestureRecognizers[0]).SendSwiped(layout, SwipeDirection.Right);
+        await Task.Delay(200);
+
+        Assert.Equal("//StartPage", shell.CurrentState.Location.OriginalString);
+        Assert.IsType<StartPage>(shell.CurrentPage);
+    }
+
+    [Fact]
+    public void SignInPage_FocusClearsTheEntryOfBindingContext0000()
+    {
+        var page = new SignInPage();
+        var entry = Find<Entry>(page);
+        Assert.Equal("0000", entry.Text);
+
+        ((Microsoft.Maui.IView)entry).IsFocused = true;
+
+        Assert.Equal("", entry.Text);
+    }
+
+    [Fact]
+    public void SarahSetupPage_OpensWithAFreshViewModel()
+    {
+        var first = new SarahSetupPage();
+        var second = new SarahSetupPage();
+
+        Assert.IsType<SarahSetupViewModel>(first.BindingContext);
+        Assert.NotSame(first.BindingContext, second.BindingContext);
+    }
+}
