@@ -14,6 +14,7 @@ using Sarah;
 using Sarah.Properties;
 using Wrap.Devices.Portos.Models;
 using Wrap.Devices.Portos.Properties;
+using ItemType = Sarah.ItemType;
 
 namespace Wrap.Devices.Portos
 {
@@ -513,7 +514,7 @@ namespace Wrap.Devices.Portos
                             ParagonNumber = bill?.EKasaData?.cisloParagon.ToInt(0) ?? 0,
                             IssueDate = bill.EKasaData.datumParagon ?? DateTime.Now
                         };
-                        taskRegister = Comm.RegisterInvoiceParagonReceiptAsync(invoice, skrr, token: token);
+                        taskRegister = Comm.RegisterInvoiceParagonReceiptAsync(invoice, skrr, cancellationToken: token);
                     }
                     else
                     {
@@ -523,7 +524,7 @@ namespace Wrap.Devices.Portos
                             CashRegisterCode = Config.EKasaRegisterCode,
                             InvoiceNumber = documentId
                         };
-                        taskRegister = Comm.RegisterInvoiceReceiptAsync(invoice, skrr, token: token);
+                        taskRegister = Comm.RegisterInvoiceReceiptAsync(invoice, skrr, cancellationToken: token);
                     }                        
                 }
                 else
@@ -670,7 +671,7 @@ namespace Wrap.Devices.Portos
                                     itemR.Seller = new SellerDTO()
                                     {
                                         Id = item.VATLink,
-                                        Type = item.VATLinkType == CustomerIDType.Default ? SellerIdType.Ico : SellerIdType.Dic
+                                        Type = item.VATLinkType == CustomerIDType.Default ? SellerIdType.ICDPH : SellerIdType.DIC
                                     };
                                 }
                             }
@@ -704,7 +705,7 @@ namespace Wrap.Devices.Portos
                                         itemR.Seller = new SellerDTO()
                                         {
                                             Id = item.VATLink,
-                                            Type = item.VATLinkType == CustomerIDType.Default ? SellerIdType.Ico : SellerIdType.Dic
+                                            Type = item.VATLinkType == CustomerIDType.Default ? SellerIdType.ICDPH : SellerIdType.DIC
                                         };
                                     }
                                 }

@@ -1,7 +1,6 @@
 // Stand-in for the maker's utility library (Tools.ComponentModel): a description read from a resource class.
 using System.ComponentModel;
 using System.Reflection;
-using System.Resources;
 
 namespace Tools.ComponentModel;
 
@@ -18,14 +17,13 @@ public class LocalizedDescriptionAttribute : DescriptionAttribute
 
     public Type ResourceType { get; }
 
-    /// <summary>The text of <see cref="ResourceKey"/> from the ResourceManager of <see cref="ResourceType"/>.</summary>
+    /// <summary>The text of <see cref="ResourceKey"/>: the static property of that name on <see cref="ResourceType"/>.</summary>
     public override string Description
     {
         get
         {
-            var property = ResourceType.GetProperty("ResourceManager", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            var manager = (ResourceManager?)property?.GetValue(null);
-            return manager?.GetString(ResourceKey) ?? ResourceKey;
+            var property = ResourceType.GetProperty(ResourceKey, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            return property?.GetValue(null) as string ?? ResourceKey;
         }
     }
 }

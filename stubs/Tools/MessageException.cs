@@ -18,7 +18,18 @@ public class MessageException : Exception
         ShowDialog = showDialog;
     }
 
+    public MessageException(string message, Exception? innerException) : base(message, innerException) { }
+
+    public MessageException(string message, TraceEventType eventType, string? originalXml) : base(message)
+    {
+        EventType = eventType;
+        OriginalXml = originalXml;
+    }
+
     public string? ParamName { get; }
+
+    /// <summary>The document (the host's bill XML) that the message is about.</summary>
+    public string? OriginalXml { get; }
 
     /// <summary>How serious the message is.</summary>
     public TraceEventType EventType { get; } = TraceEventType.Error;
