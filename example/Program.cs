@@ -7,7 +7,11 @@ using System.Xml.Serialization;
 using EkasaAuth;
 using EkasaIdentity;
 using Microsoft.Maui.Controls;
+using Sarah;
 using Stubs.Devices.Maui;
+using Stubs.Devices.Portos;
+using Wrap.Devices.Portos;
+using Wrap.Devices.Portos.Models;
 using Stubs.Devices.Broker;
 using Stubs.Devices.Woyou;
 using Wrap.Device;
@@ -112,10 +116,48 @@ switch (verb)
             Console.WriteLine($"after a swipe right: {shell.CurrentState.Location}");
             return 0;
         }
+    case "portos-api" when rest.Length >= 1:
+        {
+            await using var service = await PortosServiceStandIn.StartAsync();
+            using var api = new PortosApi(new ConfigPortos { ServiceUrl = service.Url });
+            var receipt = new CashRegisterReceiptDTO
+            {
+                CashRegisterCode = rest[0],
+                Items = { new ReceiptItemDTO { Type = ReceiptItemType.Positive, Name = "Káva", UnitPrice = 2.50m, Quantity = new QuantityDTO { Amount = 2, Unit = "ks" }, Price = 5.00m, VatRate = 23 } },
+                Payments = new List<ReceiptPaymentDTO> { new() { Name = "Hotovosť", Amount = 5.00m } },
+            };
+            var externalId = Guid.NewGuid().ToString();
+            var registered = (await api.RegisterCashRegisterReceiptAsync(receipt, externalId, PrinterType.Pos)).Response;
+            Console.WriteLine($"registered: number {registered.Request?.Data?.ReceiptNumber}, OKP {registered.Request?.Data?.OKP}, eKasa id {registered.Response?.Data?.Id}");
+            var found = (await api.GetReceiptDetailsByExternalIdAsync(rest[0], externalId)).Response;
+            Console.WriteLine($"read back by external id: number {found.Request?.Data?.ReceiptNumber}, amount {found.Request?.Data?.Amount}");
+            Console.WriteLine($"printer: {(await api.GetPrinterStatusAsync()).Response}");
+            var storage = (await api.GetStorageInfoAsync()).Response;
+            Console.WriteLine($"storage: {storage.Product.Name} {storage.Product.SerialNumber}, used {storage.Capacity.Used} of {storage.Capacity.Total}, read only {storage.IsReadOnly}");
+            return 0;
+        }
+    case "portos":
+        {
+            await using var service = await PortosServiceStandIn.StartAsync();
+            var config = new ConfigPortos { ServiceUrl = service.Url, EKasaRegisterCode = "88812345678900001" };
+            using var driver = new PortosService(config);
+            driver.InitDriver();
+            Console.WriteLine($"test device: {driver.TestDevice(1)}");
+            var bill = new Bill { EKasaData = EKasaData.Empty };
+            bill.AddItem("Káva", 2, 2.50m, 2, new Dph(23));
+            bill.AddItem("Minerálka", 1, 1.20m, 2, new Dph(23));
+            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.Card, PaymentValue = 5.00m });
+            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.Cash, PaymentValue = 1.20m });
+            driver.SendBill(bill);
+            Console.WriteLine($"bill number {bill.NewBillNo} of {bill.NewBillSaleDate:g}, eKasa id {bill.EKasaData?.Id}, OKP {bill.EKasaData?.OKP}");
+            var cashIn = driver.CashIn(50m, "Vklad do pokladnice", MediumOfPayment.Cash);
+            Console.WriteLine($"cash in: document {cashIn.DocumentNo}, eKasa id {cashIn.EKasaData?.Id}");
+            return 0;
+        }
     default:
         Console.Error.WriteLine("usage: paybysquare IBAN AMOUNT BENEFICIARY [VARIABLE-SYMBOL] | payme IBAN AMOUNT CREDITOR [REFERENCE]");
         Console.Error.WriteLine("       qrpage IBAN AMOUNT CREDITOR OUT.html [PAYBYSQUARE-TEXT] | mqtt END-TO-END-ID [STATUS]");
-        Console.Error.WriteLine("       woyou TEXT [LINE1 LINE2] | ekasa FILE.xml | app");
+        Console.Error.WriteLine("       woyou TEXT [LINE1 LINE2] | ekasa FILE.xml | app | portos-api CASH-REGISTER-CODE | portos");
         return 2;
 }
 

@@ -58,6 +58,8 @@ namespace Wrap.Devices.Portos.Models
     /// <summary>Pokladničný doklad: položky, platby, hlavička a päta.</summary>
     public class CashRegisterReceiptDTO
     {
+        public virtual ReceiptType ReceiptType => ReceiptType.CashRegister;
+
         public string? CashRegisterCode { get; set; }
 
         public List<ReceiptItemDTO> Items { get; set; } = new();
@@ -74,17 +76,24 @@ namespace Wrap.Devices.Portos.Models
     /// <summary>Paragón: doklad vystavený mimo eKasa a dodatočne zaevidovaný.</summary>
     public class ParagonReceiptDTO : CashRegisterReceiptDTO
     {
+        public override ReceiptType ReceiptType => ReceiptType.Paragon;
+
         public int ParagonNumber { get; set; }
 
         public DateTime IssueDate { get; set; }
     }
 
     /// <summary>Neplatný doklad.</summary>
-    public class InvalidReceiptDTO : CashRegisterReceiptDTO { }
+    public class InvalidReceiptDTO : CashRegisterReceiptDTO
+    {
+        public override ReceiptType ReceiptType => ReceiptType.Invalid;
+    }
 
     /// <summary>Úhrada faktúry.</summary>
     public class InvoiceReceiptDTO
     {
+        public virtual ReceiptType ReceiptType => ReceiptType.Invoice;
+
         public string? CashRegisterCode { get; set; }
 
         public string? InvoiceNumber { get; set; }
@@ -94,6 +103,8 @@ namespace Wrap.Devices.Portos.Models
 
     public class InvoiceParagonReceiptDTO : InvoiceReceiptDTO
     {
+        public override ReceiptType ReceiptType => ReceiptType.InvoiceParagon;
+
         public int ParagonNumber { get; set; }
 
         public DateTime IssueDate { get; set; }
@@ -102,6 +113,8 @@ namespace Wrap.Devices.Portos.Models
     /// <summary>Vklad hotovosti.</summary>
     public class DepositReceiptDTO
     {
+        public virtual ReceiptType ReceiptType => ReceiptType.Deposit;
+
         public string? CashRegisterCode { get; set; }
 
         public decimal Amount { get; set; }
@@ -112,7 +125,10 @@ namespace Wrap.Devices.Portos.Models
     }
 
     /// <summary>Výber hotovosti.</summary>
-    public class WithdrawReceiptDTO : DepositReceiptDTO { }
+    public class WithdrawReceiptDTO : DepositReceiptDTO
+    {
+        public override ReceiptType ReceiptType => ReceiptType.Withdraw;
+    }
 
     public class ReceiptItemDTO
     {
