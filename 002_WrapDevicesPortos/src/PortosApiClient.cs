@@ -21,6 +21,7 @@ namespace Wrap.Devices.Portos
         internal static readonly JsonSerializerOptions JsonOptions = new(JsonSerializerDefaults.Web)
         {
             DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
+            AllowOutOfOrderMetadataProperties = true,
         };
 
         private readonly HttpClient http;

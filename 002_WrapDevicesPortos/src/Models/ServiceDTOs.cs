@@ -3,34 +3,28 @@ using System.Text.Json.Serialization;
 
 namespace Wrap.Devices.Portos.Models
 {
-    [JsonDerivedType(typeof(CashRegisterGpsLocationDTO))]
-    [JsonDerivedType(typeof(CashRegisterPhysicalAddressLocationDTO))]
-    [JsonDerivedType(typeof(CashRegisterOtherLocationDTO))]
+    /// <summary>A place of sale; its "type" is the <see cref="LocationType"/> name of the subtype.</summary>
+    [JsonPolymorphic(TypeDiscriminatorPropertyName = "type")]
+    [JsonDerivedType(typeof(CashRegisterGpsLocationDTO), nameof(LocationType.Gps))]
+    [JsonDerivedType(typeof(CashRegisterPhysicalAddressLocationDTO), nameof(LocationType.PhysicalAddress))]
+    [JsonDerivedType(typeof(CashRegisterOtherLocationDTO), nameof(LocationType.Other))]
     public abstract class CashRegisterLocationBaseDTO
     {
         public string? CashRegisterCode { get; set; }
-
-        public abstract LocationType Type { get; }
     }
 
     public class CashRegisterGpsLocationDTO : CashRegisterLocationBaseDTO
     {
-        public override LocationType Type => LocationType.Gps;
-
         public GeoCoordinatesDTO? Location { get; set; }
     }
 
     public class CashRegisterPhysicalAddressLocationDTO : CashRegisterLocationBaseDTO
     {
-        public override LocationType Type => LocationType.PhysicalAddress;
-
         public PhysicalAddressDTO? Location { get; set; }
     }
 
     public class CashRegisterOtherLocationDTO : CashRegisterLocationBaseDTO
     {
-        public override LocationType Type => LocationType.Other;
-
         public OtherLocationDTO? Location { get; set; }
     }
 

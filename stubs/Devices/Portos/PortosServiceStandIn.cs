@@ -31,7 +31,7 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
     private readonly List<JsonObject> identities = new();
     private readonly Dictionary<string, JsonObject> qrPayments = new();
     private readonly Dictionary<string, long> lastNumbers = new();
-    private (int Status, int Code, string Title)? nextError;
+    private (int Status, int Code, string Title, bool AnswerLost)? nextError;
 
     private PortosServiceStandIn(WebApplication app)
     {
@@ -66,18 +66,32 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
     /// <summary>While set, receipts are stored as unprocessed (offline) and sent when the queue is processed.</summary>
     public bool Offline { get; set; }
 
-    /// <summary>The next call is answered with this problem.</summary>
-    public void FailNextRequest(int status, int code, string title)
+    /// <summary>
+    /// The next call is answered with this problem; with <paramref name="answerLost"/> the call is
+    /// carried out first and only its answer is lost.
+    /// </summary>
+    public void FailNextRequest(int status, int code, string title, bool answerLost = false)
     {
         lock (gate)
-            nextError = (status, code, title);
+            nextError = (status, code, title, answerLost);
     }
 
-    public static async Task<PortosServiceStandIn> StartAsync()
+    /// <summary>The data of the receipts registered so far, as the service stored them.</summary>
+    public List<JsonObject> Receipts
+    {
+        get
+        {
+            lock (gate)
+                return receipts.Select(r => r["data"]!.DeepClone().AsObject()).ToList();
+        }
+    }
+
+    /// <summary>Starts the service on 127.0.0.1, on <paramref name="port"/> or a free one.</summary>
+    public static async Task<PortosServiceStandIn> StartAsync(int port = 0)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
-        builder.WebHost.UseUrls("http://127.0.0.1:0");
+        builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
         var app = builder.Build();
         var service = new PortosServiceStandIn(app);
         service.Map();
@@ -96,7 +110,7 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
     {
         app.Use(async (context, next) =>
         {
-            (int Status, int Code, string Title)? error;
+            (int Status, int Code, string Title, bool AnswerLost)? error;
             lock (gate)
             {
                 Requests++;
@@ -104,7 +118,15 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
                 nextError = null;
             }
             if (LicenseVerificationInProgress)
-                error = (503, LicenseVerificationInProgressCode, "License verification is in progress.");
+                error = (503, LicenseVerificationInProgressCode, "License verification is in progress.", false);
+            if (error is { AnswerLost: true })
+            {
+                var answer = context.Response.Body;
+                context.Response.Body = Stream.Null;
+                await next(context).ConfigureAwait(false);
+                context.Response.Body = answer;
+                context.Response.Headers.Clear();
+            }
             if (error is { } e)
             {
                 await Problem(e.Status, e.Code, e.Title).ExecuteAsync(context).ConfigureAwait(false);
@@ -308,7 +330,7 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
             data["issueDate"] ??= now;
             data["createDate"] = now;
             data["amount"] = amount;
-            receipt = new JsonObject { ["id"] = Guid.NewGuid(), ["externalId"] = body["request"]?["externalId"]?.DeepClone(), ["date"] = now, ["data"] = data, ["isSuccessful"] = null };
+            receipt = new JsonObject { ["id"] = Guid.NewGuid().ToString(), ["externalId"] = body["request"]?["externalId"]?.DeepClone(), ["date"] = now, ["data"] = data, ["isSuccessful"] = null };
             StorageUsed += 512;
             receipts.Add(receipt);
             if (!Offline)
