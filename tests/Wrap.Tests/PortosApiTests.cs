@@ -124,7 +124,7 @@ public sealed class PortosApiTests : IAsyncLifetime
         await Assert.ThrowsAsync<ApiException>(() => api.UploadCertificateAsync(new CertificateDTO { Data = "bm90IGEgY2VydA==", Password = "x" }));
         service.CertificateExpiration = DateTime.Now.AddDays(-1);
         Assert.True((await api.GetLatestCertificateAsync()).Response.IsExpired);
-        await Assert.ThrowsAsync<ApiException>(() => api.GetLatestValidCertificateAsync(Code));
+        Assert.Null((await api.GetLatestValidCertificateAsync(Code)).Response);
 
         var qr = (await api.CreateQrPaymentAsync(new QrPaymentRequestDTO { CashRegisterCode = Code, Amount = 4.2m })).Response;
         Assert.Equal(QrPaymentStatus.Pending, (await api.GetQrPaymentStatusAsync(qr.Id!)).Response.Status);

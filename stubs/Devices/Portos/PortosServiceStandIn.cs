@@ -219,8 +219,8 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
                 return Problem(400, -400, "The certificate can't be read.");
             }
         });
-        app.MapGet("/api/v1/certificates/latest", () => CertificateExpiration == null ? Problem(404, -404, "Certificate not found.") : Json(Certificate()));
-        app.MapGet("/api/v1/certificates/valid/latest", () => CertificateExpiration > DateTime.Now ? Json(Certificate()) : Problem(404, -404, "No valid certificate."));
+        app.MapGet("/api/v1/certificates/latest", () => CertificateExpiration == null ? Results.NoContent() : Json(Certificate()));
+        app.MapGet("/api/v1/certificates/valid/latest", () => CertificateExpiration > DateTime.Now ? Json(Certificate()) : Results.NoContent());
 
         app.MapPost("/api/v1/payments/qr", (JsonObject body) =>
         {
