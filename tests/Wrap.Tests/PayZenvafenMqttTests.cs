@@ -94,11 +94,11 @@ public class PayZenvafenMqttTests
     }
 
     [Fact]
-    public void CertUtil_LoadsClientCertificate_AndRefusesMissingOne()
+    public async Task CertUtil_LoadsClientCertificate_AndRefusesMissingOne()
     {
-        var pfx = PayZenvafenBroker.StartAsync().GetAwaiter().GetResult();
-        var base64 = pfx.IssueClientPfxBase64("ORP1", "pw");
-        pfx.DisposeAsync().AsTask().Wait();
+        string base64;
+        await using (var broker = await PayZenvafenBroker.StartAsync())
+            base64 = broker.IssueClientPfxBase64("ORP1", "pw");
 
         var list = CertUtil.GetCertificateAsList("ORP1", base64, "pw");
         var collection = CertUtil.GetCertificate("ORP1", base64, "pw");
