@@ -30,9 +30,6 @@ namespace MQTTnet.Extensions.ManagedClient
         event Func<EventArgs, Task>? ConnectionStateChangedAsync;
         event Func<MqttApplicationMessageReceivedEventArgs, Task>? ApplicationMessageReceivedAsync;
 
-        bool IsStarted { get; }
-        bool IsConnected { get; }
-
         Task StartAsync(ManagedMqttClientOptions options);
         Task StopAsync(bool cleanDisconnect = true);
         Task SubscribeAsync(ICollection<MqttTopicFilter> topicFilters);
@@ -106,10 +103,6 @@ namespace MQTTnet.Extensions.ManagedClient
         public event Func<ConnectingFailedEventArgs, Task>? ConnectingFailedAsync;
         public event Func<EventArgs, Task>? ConnectionStateChangedAsync;
         public event Func<MqttApplicationMessageReceivedEventArgs, Task>? ApplicationMessageReceivedAsync;
-
-        public bool IsStarted => stopping != null;
-
-        public bool IsConnected => client.IsConnected;
 
         public Task StartAsync(ManagedMqttClientOptions options)
         {
