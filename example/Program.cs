@@ -114,6 +114,18 @@ switch (verb)
             ((SwipeGestureRecognizer)layout.GestureRecognizers[0]).SendSwiped(layout, SwipeDirection.Right);
             await Task.Delay(200);
             Console.WriteLine($"after a swipe right: {shell.CurrentState.Location}");
+            foreach (var tile in new[] { "SignInTile", "SetupTile" })
+            {
+                await shell.GoToAsync("//HomePage");
+                var home = (HomePage)shell.CurrentPage;
+#pragma warning disable CS0618 // Frame is what the home page's tiles are
+                var tap = (TapGestureRecognizer)home.FindByName<Frame>(tile).GestureRecognizers[0];
+#pragma warning restore CS0618
+                typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+                    .Invoke(tap, new object?[] { home.FindByName<View>(tile), null });
+                await Task.Delay(200);
+                Console.WriteLine($"after a tap on {tile}: {shell.CurrentPage.GetType().Name} at {shell.CurrentState.Location}");
+            }
             return 0;
         }
     case "portos-api" when rest.Length >= 1:

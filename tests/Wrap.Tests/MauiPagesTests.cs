@@ -24,12 +24,19 @@ public class MauiPagesTests
         send.Invoke(tap, new object?[] { view, null });
     }
 
+    /// <summary>The shell the app creates, as the platform opens its window.</summary>
+    private static Shell OpenShell()
+    {
+        var app = (IApplication)MauiProgram.CreateMauiApp().Services.GetService(typeof(IApplication))!;
+        return (Shell)((Window)app.CreateWindow(null!)).Page!;
+    }
+
 #pragma warning disable CS0618 // Frame is what the home page's tiles are
     [Fact]
-    public async Task HomePage_TapDimsTheTileAndRestoresIt()
+    public async Task HomePage_TapDimsTheTile_RestoresIt_AndGoesToItsRoute()
     {
-        var page = new HomePage();
-        var tile = Find<Frame>(page);
+        var shell = OpenShell();
+        var tile = ((HomePage)shell.CurrentPage).FindByName<Frame>("SignInTile");
         var original = tile.BackgroundColor;
 
         Tap(tile);
@@ -37,32 +44,35 @@ public class MauiPagesTests
         Assert.Equal(0.5f, tile.BackgroundColor.Alpha);
         await Task.Delay(500);
         Assert.Equal(original, tile.BackgroundColor);
+        Assert.Equal("//HomePage/SignInPage", shell.CurrentState.Location.OriginalString);
+        Assert.IsType<SignInPage>(shell.CurrentPage);
     }
 
     [Fact]
-    public async Task HomePage_TapWithoutRouteIsIgnored_AndUnsetColourIsRestored()
+    public async Task HomePage_TapWithBlankRouteIsIgnored_AndUnsetColourIsRestored()
     {
-        var page = new HomePage();
-        var tile = Find<Frame>(page, f => f.BackgroundColor == null);
-        var routed = Find<Frame>(page, f => f.BackgroundColor != null);
-
-        Tap(tile);
-        await Task.Delay(500);
-        Assert.Null(tile.BackgroundColor);
-
+        var shell = OpenShell();
+        var home = (HomePage)shell.CurrentPage;
+        var routed = Find<Frame>(home, f => f.BackgroundColor != null);
         ((TapGestureRecognizer)routed.GestureRecognizers[0]).CommandParameter = " ";
         var colour = routed.BackgroundColor;
         Tap(routed);
         Assert.Equal(colour, routed.BackgroundColor);
+        await Task.Delay(500);
+        Assert.Same(home, shell.CurrentPage);
+
+        var unset = Find<Frame>(home, f => f.BackgroundColor == null);
+        Tap(unset);
+        await Task.Delay(500);
+        Assert.Null(unset.BackgroundColor);
+        Assert.IsType<SarahSetupPage>(shell.CurrentPage);
     }
 #pragma warning restore CS0618
 
     [Fact]
     public async Task HomePage_SwipeRightGoesToStartPage()
     {
-        var app = (Application)MauiProgram.CreateMauiApp().Services.GetService(typeof(IApplication))!;
-        var window = (Window)((IApplication)app).CreateWindow(null!);
-        var shell = (Shell)window.Page!;
+        var shell = OpenShell();
         Assert.Equal("//HomePage", shell.CurrentState.Location.OriginalString);
         var home = (HomePage)shell.CurrentPage;
         var layout = (Layout)home.Content;

@@ -47,7 +47,8 @@ public class PaymeTests
         Assert.Contains($"<title>{PayZenvafenResources.PayQRHTitlePayPage}</title>", single);
         Assert.False(string.IsNullOrEmpty(PayZenvafenResources.PayQRHTitlePayPage));
         Assert.Contains("src=\"data:image/png;base64,iVBORw0KGgo", single);
-        Assert.Contains("&lt;Shop&gt;", single);
+        Assert.Contains($"<div class=\"small\">{PayZenvafenResources.PayQRHPrijemca}</div>\n      <div class=\"owner\">&lt;Shop&gt;</div>", single.ReplaceLineEndings("\n"));
+        Assert.Contains($"{PayZenvafenResources.PayQRHRefPlatby}</div>\n      <div class=\"ref\">R1</div>", single.ReplaceLineEndings("\n"));
         Assert.Contains("SK31 1200 0000 1987 4263 7541", single);
         Assert.DoesNotContain("qr-pbs", single);
         Assert.DoesNotContain("startTimeoutBar(90)", single);

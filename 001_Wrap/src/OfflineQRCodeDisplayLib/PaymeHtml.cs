@@ -88,7 +88,7 @@ internal static class PaymeHtml
         sb.AppendLine("    <div class=\"left\">");
         sb.AppendLine($"      <div class=\"title\">{PayZenvafenResources.PayQRHSumaPlatba}</div>");
         sb.AppendLine($"      <div class=\"amount\">{amountStr}&nbsp;€</div>");
-        sb.AppendLine($"      <div class=\"small\">{PayZenvafenResources.PayQRHRefPlatby}</div>");
+        sb.AppendLine($"      <div class=\"small\">{PayZenvafenResources.PayQRHPrijemca}</div>");
         sb.AppendLine($"      <div class=\"owner\">{owner}</div>");
         sb.AppendLine($"      <div class=\"iban\">{ibanHtml}</div>");
         sb.AppendLine($"      <div class=\"small ref-title\" style=\"margin-top:8px;\">{PayZenvafenResources.PayQRHRefPlatby}</div>");

@@ -44,6 +44,7 @@ public partial class HomePage : BaseContentPage
                 }
             });
         }
+        await Shell.Current.GoToAsync(route);
     }
 
     async void OnSwipeRight(object? s, SwipedEventArgs e)
