@@ -1841,6 +1841,7 @@ namespace Wrap.Devices.Portos
                     default:
                         throw ThrowEx(string.Format(PortosResources.PortosUnknownLocationType, ekasaLocation.Type));
                 }
+                everLocation.CashRegisterCode = Config.EKasaRegisterCode;
                 RegisterLocationResultDTO? resultData = null;
                 using (var cts = _ctsm.GetNew())
                 {

@@ -64,6 +64,7 @@ public sealed class PortosApiTests : IAsyncLifetime
         Assert.Equal(ext, byId.ExternalId);
         Assert.Equal(9, (await api.GetNextReceiptNumberAsync(Code)).Response.ReceiptNumber);
         Assert.Single((await api.SearchReceiptRegistrationsAsync(externalId: ext, cashRegisterCode: Code)).Response);
+        Assert.Equal(new long?[] { 2, 3 }, (await api.SearchReceiptRegistrationsAsync(cashRegisterCode: Code, receiptNumberFrom: 2, receiptNumberTo: 3)).Response.Select(r => r.Request!.Data!.ReceiptNumber));
         var page = (await api.GetRequestsAsync(new RequestsFilterDTO { PageSize = 3, PageNumber = 3, CashRegisterCode = Code })).Response;
         Assert.Equal(8, page.TotalCount);
         Assert.Equal(2, page.Items.Count);

@@ -229,13 +229,18 @@ public sealed class PortosServiceTests : IAsyncLifetime
         Assert.True(driver.PrintCopyDocument(DocumentType.Bill, DateTime.Now, 1));
         Assert.StartsWith("KÓPIA\nDeposit č. 1", service.Printed[^1]);
 
-        foreach (var location in new[]
+        using var api = new PortosApi(new ConfigPortos { ServiceUrl = service.Url });
+        foreach (var (location, registered) in new (EKasaLocation, Type)[]
         {
-            new EKasaLocation { Type = EKasaLocationType.GpsLocation, Latitude = 48.14m, Longitude = 17.1m },
-            new EKasaLocation { Type = EKasaLocationType.StreetLocation, StreetName = "Hlavná", BuildingNumber = "1", PropertyRegNumber = "123", Municipality = "Bratislava", PostalCode = "81101" },
-            new EKasaLocation { Type = EKasaLocationType.OtherLocation, Description = "Trh" },
+            (new EKasaLocation { Type = EKasaLocationType.GpsLocation, Latitude = 48.14m, Longitude = 17.1m }, typeof(CashRegisterGpsLocationDTO)),
+            (new EKasaLocation { Type = EKasaLocationType.StreetLocation, StreetName = "Hlavná", BuildingNumber = "1", PropertyRegNumber = "123", Municipality = "Bratislava", PostalCode = "81101" }, typeof(CashRegisterPhysicalAddressLocationDTO)),
+            (new EKasaLocation { Type = EKasaLocationType.OtherLocation, Description = "Trh" }, typeof(CashRegisterOtherLocationDTO)),
         })
+        {
             Assert.Equal(1, driver.EKasaRegisterLocation(location).DocumentNo);
+            var current = Assert.Single(api.GetCurrentLocationAsync(config.EKasaRegisterCode).GetAwaiter().GetResult().Response).Request!.Data;
+            Assert.IsType(registered, current);
+        }
 
         Assert.Equal(89, driver.GetJournalMemoryState().BinaryMemoryState); // 101024 of 1000000 used
         service.Offline = true;

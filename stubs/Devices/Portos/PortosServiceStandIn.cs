@@ -24,6 +24,9 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
     /// <summary>The code of the answer 503 while the licence is being verified.</summary>
     public const int LicenseVerificationInProgressCode = -503;
 
+    /// <summary>The code of the answer 503 while the storage is read only.</summary>
+    public const int StorageReadOnlyCode = -700;
+
     private readonly WebApplication app;
     private readonly object gate = new();
     private readonly List<JsonObject> receipts = new();
@@ -139,7 +142,8 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
         app.MapPost(receiptsPath, (JsonObject body) => Register(body, null));
         foreach (var (path, type) in new[] { ("cash_register", "CashRegister"), ("paragon", "Paragon"), ("invoice", "Invoice"), ("invoice_paragon", "InvoiceParagon"), ("invalid", "Invalid"), ("deposit", "Deposit"), ("withdraw", "Withdraw") })
             app.MapPost($"{receiptsPath}/{path}", (JsonObject body) => Register(body, type));
-        app.MapGet(receiptsPath, (HttpRequest request) => Json(new JsonArray(Find(request).Select(r => (JsonNode)Result(r)).ToArray())));
+        app.MapGet(receiptsPath, (HttpRequest request) => Json(new JsonArray(Page(Find(request).Where(r => Query(request, "status") is not { } status || status == (r["isSuccessful"] is null ? "Unprocessed" : "Processed")), request)
+            .Select(r => (JsonNode)Result(r)).ToArray())));
         app.MapPost($"{receiptsPath}/print_copy", (HttpRequest request) =>
         {
             var receipt = Find(request).LastOrDefault();
@@ -167,7 +171,8 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
 
         app.MapPost("/api/v1/requests/locations", (JsonObject body) =>
         {
-            var data = body["data"]!.AsObject();
+            if (body["data"] is not JsonObject data || string.IsNullOrEmpty((string?)data["cashRegisterCode"]))
+                return Problem(400, -400, "The location has no cash register code.");
             var location = new JsonObject { ["request"] = body.DeepClone(), ["response"] = new JsonObject { ["processDate"] = DateTime.Now }, ["isSuccessful"] = true, ["cashRegisterCode"] = data["cashRegisterCode"]?.DeepClone() };
             lock (gate)
                 locations.Add(location);
@@ -240,7 +245,7 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
             response.Headers["X-Total-Count"] = Unprocessed(request).Count().ToString();
             return Results.Ok();
         });
-        app.MapGet(queuePath, (HttpRequest request) => Json(new JsonArray(Unprocessed(request).Select(r => (JsonNode)new JsonObject
+        app.MapGet(queuePath, (HttpRequest request) => Json(new JsonArray(Page(Unprocessed(request), request).Select(r => (JsonNode)new JsonObject
         {
             ["id"] = r["id"]!.DeepClone(), ["externalId"] = r["externalId"]?.DeepClone(), ["type"] = "Receipt", ["state"] = "Created",
             ["cashRegisterCode"] = r["data"]!["cashRegisterCode"]?.DeepClone(), ["date"] = r["date"]!.DeepClone(),
@@ -254,11 +259,11 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
             }
             return Json(JsonValue.Create(true));
         });
-        app.MapGet("/api/v1/requests", (int pageSize, int pageNumber, string? cashRegisterCode) =>
+        app.MapGet("/api/v1/requests", (HttpRequest request, int pageSize, int pageNumber, string? type, string? state) =>
         {
             lock (gate)
             {
-                var all = receipts.Where(r => cashRegisterCode == null || (string?)r["data"]!["cashRegisterCode"] == cashRegisterCode).ToList();
+                var all = Find(request).Where(r => (type == null || type == (string?)r["data"]!["receiptType"]) && (state == null || state == (r["isSuccessful"] is null ? "Waiting" : "Processed"))).ToList();
                 var page = all.Skip((pageNumber - 1) * pageSize).Take(pageSize).Select(r => (JsonNode)new JsonObject
                 {
                     ["id"] = r["id"]!.DeepClone(), ["externalId"] = r["externalId"]?.DeepClone(), ["state"] = r["isSuccessful"] is null ? "Waiting" : "Processed",
@@ -316,7 +321,7 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
         if (CertificateExpiration == null || CertificateExpiration < DateTime.Now)
             return Problem(403, -100, "No valid certificate for the cash register.");
         if (StorageReadOnly)
-            return Problem(503, -503, "The storage is read only.");
+            return Problem(503, StorageReadOnlyCode, "The storage is read only.");
         var amount = data["amount"] is { } a ? (decimal)a : (data["payments"]?.AsArray().Sum(p => (decimal)p!["amount"]!) ?? 0);
         var now = DateTime.Now;
         JsonObject receipt;
@@ -358,23 +363,46 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
         ["isSuccessful"] = receipt["isSuccessful"]?.DeepClone(),
     };
 
-    /// <summary>The stored receipts that the query's selectors (id, external id, number, year and month, code) pick.</summary>
+    private static string? Query(HttpRequest request, string key) => request.Query.TryGetValue(key, out var v) ? v.ToString() : null;
+
+    /// <summary>
+    /// The stored receipts that the query's selectors (id, external id, code, number or number
+    /// range, year and month, date range) pick.
+    /// </summary>
     private List<JsonObject> Find(HttpRequest request)
     {
-        string? Query(string key) => request.Query.TryGetValue(key, out var v) ? v.ToString() : null;
+        string? Query(string key) => PortosServiceStandIn.Query(request, key);
+        long Number(JsonObject r) => (long)r["data"]!["receiptNumber"]!;
+        DateTime Date(JsonObject r) => (DateTime)r["date"]!;
+        DateTime Parse(string date) => DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture);
         lock (gate)
         {
             return receipts.Where(r =>
                 (Query("id") is not { } id || r["id"]!.ToString() == id)
                 && (Query("externalId") is not { } ext || (string?)r["externalId"] == ext)
                 && (Query("cashRegisterCode") is not { } code || (string?)r["data"]!["cashRegisterCode"] == code)
-                && (Query("receiptNumber") is not { } no || r["data"]!["receiptNumber"]!.ToString() == no)
-                && (Query("year") is not { } year || ((DateTime)r["date"]!).Year.ToString() == year)
-                && (Query("month") is not { } month || ((DateTime)r["date"]!).Month.ToString() == month)).ToList();
+                && (Query("receiptNumber") is not { } no || Number(r).ToString() == no)
+                && (Query("receiptNumberFrom") is not { } noFrom || Number(r) >= long.Parse(noFrom))
+                && (Query("receiptNumberTo") is not { } noTo || Number(r) <= long.Parse(noTo))
+                && (Query("year") is not { } year || Date(r).Year.ToString() == year)
+                && (Query("month") is not { } month || Date(r).Month.ToString() == month)
+                && ((Query("dateFrom") ?? Query("from")) is not { } from || Date(r) >= Parse(from))
+                && ((Query("dateTo") ?? Query("to")) is not { } to || Date(r) <= Parse(to))).ToList();
         }
     }
 
-    private IEnumerable<JsonObject> Unprocessed(HttpRequest request) => Find(request).Where(r => r["isSuccessful"] is null);
+    /// <summary>The receipts waiting in the queue, as Created items of type Receipt, that the query's type and state pick.</summary>
+    private IEnumerable<JsonObject> Unprocessed(HttpRequest request)
+        => Find(request).Where(r => r["isSuccessful"] is null
+            && Query(request, "type") is null or "Receipt"
+            && Query(request, "state") is null or "Created" or "Unprocessed");
+
+    private static IEnumerable<JsonObject> Page(IEnumerable<JsonObject> items, HttpRequest request)
+    {
+        if (Query(request, "skip") is { } skip)
+            items = items.Skip(int.Parse(skip));
+        return Query(request, "take") is { } take ? items.Take(int.Parse(take)) : items;
+    }
 
     private IResult QrPayment(string id, Func<JsonObject, IResult> answer)
     {
