@@ -214,7 +214,7 @@ public sealed class PortosServiceTests : IAsyncLifetime
     }
 
     [Fact]
-    public void CashInOut_CopiesLocationAndServiceCalls()
+    public async Task CashInOut_CopiesLocationAndServiceCalls()
     {
         var cashIn = driver.CashIn(50m, "Vklad", MediumOfPayment.Cash);
         var cashOut = driver.CashOut(20m, "Výber", MediumOfPayment.Cash);
@@ -238,7 +238,7 @@ public sealed class PortosServiceTests : IAsyncLifetime
         })
         {
             Assert.Equal(1, driver.EKasaRegisterLocation(location).DocumentNo);
-            var current = Assert.Single(api.GetCurrentLocationAsync(config.EKasaRegisterCode).GetAwaiter().GetResult().Response).Request!.Data;
+            var current = Assert.Single((await api.GetCurrentLocationAsync(config.EKasaRegisterCode)).Response).Request!.Data;
             Assert.IsType(registered, current);
         }
 
