@@ -165,7 +165,7 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
             if (receipt == null)
                 return Problem(404, -404, "Receipt not found.");
             if (request.Query.ContainsKey("id"))
-                return Json(new JsonObject { ["id"] = receipt["id"]!.DeepClone(), ["externalId"] = receipt["externalId"]?.DeepClone(), ["state"] = receipt["isSuccessful"] is null ? "Waiting" : "Processed", ["date"] = receipt["date"]!.DeepClone(), ["data"] = receipt["data"]!.DeepClone() });
+                return Json(RequestDetails(receipt));
             return Json(Result(receipt));
         });
 
@@ -263,12 +263,8 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
         {
             lock (gate)
             {
-                var all = Find(request).Where(r => (type == null || type == (string?)r["data"]!["receiptType"]) && (state == null || state == (r["isSuccessful"] is null ? "Waiting" : "Processed"))).ToList();
-                var page = all.Skip((pageNumber - 1) * pageSize).Take(pageSize).Select(r => (JsonNode)new JsonObject
-                {
-                    ["id"] = r["id"]!.DeepClone(), ["externalId"] = r["externalId"]?.DeepClone(), ["state"] = r["isSuccessful"] is null ? "Waiting" : "Processed",
-                    ["date"] = r["date"]!.DeepClone(), ["data"] = r["data"]!.DeepClone(),
-                });
+                var all = Find(request).Where(r => (type == null || type == (string?)r["data"]!["receiptType"]) && (state == null || state == RequestState(r))).ToList();
+                var page = all.Skip((pageNumber - 1) * pageSize).Take(pageSize).Select(r => (JsonNode)RequestDetails(r));
                 return Json(new JsonObject { ["items"] = new JsonArray(page.ToArray()), ["pageNumber"] = pageNumber, ["pageSize"] = pageSize, ["totalCount"] = all.Count });
             }
         });
@@ -361,6 +357,14 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
         ["request"] = new JsonObject { ["id"] = receipt["id"]!.DeepClone(), ["externalId"] = receipt["externalId"]?.DeepClone(), ["date"] = receipt["date"]!.DeepClone(), ["data"] = receipt["data"]!.DeepClone() },
         ["response"] = receipt["response"]?.DeepClone(),
         ["isSuccessful"] = receipt["isSuccessful"]?.DeepClone(),
+    };
+
+    private static string RequestState(JsonObject receipt) => receipt["isSuccessful"] is null ? "Waiting" : "Processed";
+
+    private static JsonObject RequestDetails(JsonObject receipt) => new()
+    {
+        ["id"] = receipt["id"]!.DeepClone(), ["externalId"] = receipt["externalId"]?.DeepClone(), ["state"] = RequestState(receipt),
+        ["date"] = receipt["date"]!.DeepClone(), ["data"] = receipt["data"]!.DeepClone(),
     };
 
     private static string? Query(HttpRequest request, string key) => request.Query.TryGetValue(key, out var v) ? v.ToString() : null;
