@@ -79,7 +79,7 @@ public class PayZenvafenMqttTests
     }
 
     [Fact]
-    public async Task Start_RefusesBrokerWhoseCertificateIsFromAnotherCa()
+    public async Task Start_RefusesBrokerWhoseCertificateIsFromAnotherCaOrForAnotherHost()
     {
         await using var broker = await PayZenvafenBroker.StartAsync(PayZenvafenBroker.CreateCa("Other CA"));
         GlobalSarah.IsDebugMode = true;
@@ -91,6 +91,15 @@ public class PayZenvafenMqttTests
         Assert.False(client.IsConnected);
         Assert.Contains(Log(), l => l.Contains("[TLS-DESKTOP] Cert validation failed"));
         await client.StopMQTTClient();
+
+        await using var otherHost = await PayZenvafenBroker.StartAsync(serverName: "bank.example");
+        using var otherHostClient = new PayZenvafenMQTTClient(Config(otherHost));
+        await otherHostClient.StartMQTTClient();
+        await WaitUntil(() => Log().Any(l => l.Contains("RemoteCertificateNameMismatch")));
+
+        Assert.False(otherHostClient.IsConnected);
+        Assert.Contains(Log(), l => l.Contains("[TLS-DESKTOP] Cert validation failed. SslPolicyErrors: RemoteCertificateNameMismatch"));
+        await otherHostClient.StopMQTTClient();
     }
 
     [Fact]

@@ -222,8 +222,8 @@ namespace Wrap.Device
                 "0",                  // 14 StandingOrderExt			0
                 "0",                  // 15 Báza faktúry			    "0"
                 beneficiaryName,      // 16 Obchodný názov			AN(70)
-                null,                 // 17 Adresa 1		            AN(70) Ulica + č.
-                null                  // 18 Adresa 2		            AN(70) PSČ + mesto
+                beneficiaryAddress1,  // 17 Adresa 1		            AN(70) Ulica + č.
+                beneficiaryAddress2   // 18 Adresa 2		            AN(70) PSČ + mesto
                 };
             }
 

@@ -71,7 +71,7 @@ internal static class PaymeHtml
             sb.AppendLine("  document.addEventListener('DOMContentLoaded', function() {");
             // TotalSeconds is written as a JavaScript number. For example, 90 seconds gives
             // startTimeoutBar(90).
-            sb.AppendLine($"    startTimeoutBar({timeoutDisplay.Value.TotalSeconds});");
+            sb.AppendLine($"    startTimeoutBar({timeoutDisplay.Value.TotalSeconds.ToString(CultureInfo.InvariantCulture)});");
             sb.AppendLine("  });");
             sb.AppendLine("</script>");
         }
@@ -373,9 +373,9 @@ internal static class PaymeHtml
 
         if (addTabLogic)
         {
-            // Each tab click shows its own QR and data block and hides the other, and moves the
-            // active class. The element ids used here must match the ones written in
-            // BuildHtmlQRForDisplay.
+            // Each tab click shows its own QR (and data block, where the page has one) and hides
+            // the other, and moves the active class. The element ids used here must match the
+            // ones written in BuildHtmlQRForDisplay.
             var v = $$"""
 
                document.addEventListener('DOMContentLoaded', () => {
@@ -391,8 +391,8 @@ internal static class PaymeHtml
                         tabPbs.classList.remove('active');
                         qrPayme.style.display = 'block';
                         qrPbs.style.display = 'none';
-                        dataPayme.style.display = 'block';
-                        dataPbs.style.display = 'none';
+                        if (dataPayme) dataPayme.style.display = 'block';
+                        if (dataPbs) dataPbs.style.display = 'none';
                     });
 
                     tabPbs.addEventListener('click', () => {
@@ -400,8 +400,8 @@ internal static class PaymeHtml
                         tabPayme.classList.remove('active');
                         qrPbs.style.display = 'block';
                         qrPayme.style.display = 'none';
-                        dataPbs.style.display = 'block';
-                        dataPayme.style.display = 'none';
+                        if (dataPbs) dataPbs.style.display = 'block';
+                        if (dataPayme) dataPayme.style.display = 'none';
                     });
                 });
             """;

@@ -1,6 +1,6 @@
 // Stand-in for the bank's MQTT broker: MQTTnet.Server listening with TLS 1.2 on 127.0.0.1, its
-// server certificate issued by the project's stand-in CA (or another CA that a test gives), and
-// requiring a client certificate that chains to the stand-in CA.
+// server certificate issued by the project's stand-in CA (or another CA that a test gives) for
+// localhost (or another host name that a test gives), and requiring a client certificate that chains to the stand-in CA.
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Authentication;
@@ -42,11 +42,11 @@ public sealed class PayZenvafenBroker : IAsyncDisposable
         return request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
     }
 
-    /// <summary>Starts the broker on a free port of 127.0.0.1; its server certificate comes from <paramref name="serverIssuer"/> or the stand-in CA.</summary>
-    public static async Task<PayZenvafenBroker> StartAsync(X509Certificate2? serverIssuer = null)
+    /// <summary>Starts the broker on a free port of 127.0.0.1; its server certificate for <paramref name="serverName"/> comes from <paramref name="serverIssuer"/> or the stand-in CA.</summary>
+    public static async Task<PayZenvafenBroker> StartAsync(X509Certificate2? serverIssuer = null, string serverName = "localhost")
     {
         var clientCa = LoadStandInCa();
-        var serverCert = Issue(serverIssuer ?? clientCa, "CN=localhost", "1.3.6.1.5.5.7.3.1", san: true);
+        var serverCert = Issue(serverIssuer ?? clientCa, $"CN={serverName}", "1.3.6.1.5.5.7.3.1", san: serverName);
         var port = FreePort();
         var options = new MqttServerFactory().CreateServerOptionsBuilder()
             .WithoutDefaultEndpoint()
@@ -65,7 +65,7 @@ public sealed class PayZenvafenBroker : IAsyncDisposable
     /// <summary>A client certificate issued by the stand-in CA, as base64 PFX protected by <paramref name="password"/>.</summary>
     public string IssueClientPfxBase64(string name, string password)
     {
-        var cert = Issue(clientCa, $"CN={name}", "1.3.6.1.5.5.7.3.2", san: false);
+        var cert = Issue(clientCa, $"CN={name}", "1.3.6.1.5.5.7.3.2", san: null);
         return Convert.ToBase64String(cert.Export(X509ContentType.Pfx, password));
     }
 
@@ -85,16 +85,17 @@ public sealed class PayZenvafenBroker : IAsyncDisposable
         server.Dispose();
     }
 
-    private static X509Certificate2 Issue(X509Certificate2 issuer, string subject, string usageOid, bool san)
+    private static X509Certificate2 Issue(X509Certificate2 issuer, string subject, string usageOid, string? san)
     {
         using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
         var request = new CertificateRequest(subject, key, HashAlgorithmName.SHA256);
         request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid(usageOid) }, false));
-        if (san)
+        if (san != null)
         {
             var names = new SubjectAlternativeNameBuilder();
-            names.AddDnsName("localhost");
-            names.AddIpAddress(IPAddress.Loopback);
+            names.AddDnsName(san);
+            if (san == "localhost")
+                names.AddIpAddress(IPAddress.Loopback);
             request.CertificateExtensions.Add(names.Build());
         }
         var notAfter = DateTimeOffset.UtcNow.AddDays(30);

@@ -162,8 +162,10 @@ internal class PayZenvafenMQTTClient : IDisposable
                         }
                         else // Windows / Linux / MacOS
                         {
-                            // This handler decides on the custom chain build against the embedded
-                            // CA bundle alone and does not look at the platform's SslPolicyErrors.
+                            // This handler builds the chain against the embedded CA bundle. The
+                            // platform's chain errors for that CA are accepted only because that
+                            // build must succeed; any other policy error, such as a name
+                            // mismatch, still rejects the certificate.
                             tls.WithCertificateValidationHandler(ctx =>
                             {
                                 try
@@ -179,11 +181,12 @@ internal class PayZenvafenMQTTClient : IDisposable
                                     };
                                     chain.ChainPolicy.CustomTrustStore.AddRange(caBundle);
 
-                                    var result = chain.Build(cert);
+                                    var result = chain.Build(cert) &&
+                                                 (ctx.SslPolicyErrors == SslPolicyErrors.None || ctx.SslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors);
 
                                     if (!result)
                                     {
-                                        Log($"[ERROR] [TLS-DESKTOP] Cert validation failed.");
+                                        Log($"[ERROR] [TLS-DESKTOP] Cert validation failed. SslPolicyErrors: {ctx.SslPolicyErrors}");
                                         foreach (var status in chain.ChainStatus)
                                             Log($"[ERROR] [TLS-DESKTOP] ChainStatus: {status.Status} {status.StatusInformation}");
                                     }

@@ -76,7 +76,7 @@ internal static class PaymeLinkUtil
         // 39.9 becomes "39.90", and zero becomes "0.00".
         string am = sumaEur.ToString("0.00", CultureInfo.InvariantCulture);
 
-        string? dtStr = dueDate.HasValue ? dueDate.Value.ToString("yyyyMMdd") : null;
+        string? dtStr = dueDate.HasValue ? dueDate.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture) : null;
 
         // ---- Build query string (ASCII, URL-encoded) ----
         StringBuilder sb = new();
