@@ -179,7 +179,7 @@ internal static class PaymeHtml
         {
             sb.AppendLine("<script>");
             sb.AppendLine("  document.addEventListener('DOMContentLoaded', function() {");
-            sb.AppendLine($"    startTimeoutBar({timeoutMsg.Value.TotalSeconds});");
+            sb.AppendLine($"    startTimeoutBar({timeoutMsg.Value.TotalSeconds.ToString(CultureInfo.InvariantCulture)});");
             sb.AppendLine("  });");
             sb.AppendLine("</script>");
         }
