@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using Wrap.Devices.Portos.Models;
@@ -681,8 +682,8 @@ namespace Wrap.Devices.Portos
             // Dates are formatted without an offset or a 'Z', so the service reads them as local
             // wall-clock time whatever the DateTimeKind is. For example, 5 March 2024 at 14:30 is
             // sent as 2024-03-05T14:30:00.
-            if (dateFrom.HasValue) queryParams["DateFrom"] = dateFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss");
-            if (dateTo.HasValue) queryParams["DateTo"] = dateTo.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+            if (dateFrom.HasValue) queryParams["DateFrom"] = dateFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            if (dateTo.HasValue) queryParams["DateTo"] = dateTo.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             if (state.HasValue) queryParams["State"] = state.Value.ToString();
 
             // A HEAD request has no body, so the count has to come back some other way than
@@ -717,8 +718,8 @@ namespace Wrap.Devices.Portos
             if (!string.IsNullOrEmpty(cashRegisterCode)) queryParams["CashRegisterCode"] = cashRegisterCode;
             if (receiptNumberFrom.HasValue) queryParams["ReceiptNumberFrom"] = receiptNumberFrom.Value.ToString();
             if (receiptNumberTo.HasValue) queryParams["ReceiptNumberTo"] = receiptNumberTo.Value.ToString();
-            if (dateFrom.HasValue) queryParams["DateFrom"] = dateFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss");
-            if (dateTo.HasValue) queryParams["DateTo"] = dateTo.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+            if (dateFrom.HasValue) queryParams["DateFrom"] = dateFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            if (dateTo.HasValue) queryParams["DateTo"] = dateTo.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             if (state.HasValue) queryParams["State"] = state.Value.ToString();
             if (skip.HasValue) queryParams["Skip"] = skip.Value.ToString();
             if (take.HasValue) queryParams["Take"] = take.Value.ToString();
@@ -749,8 +750,8 @@ namespace Wrap.Devices.Portos
             if (!string.IsNullOrEmpty(cashRegisterCode)) queryParams["CashRegisterCode"] = cashRegisterCode;
             if (receiptNumberFrom.HasValue) queryParams["ReceiptNumberFrom"] = receiptNumberFrom.Value.ToString();
             if (receiptNumberTo.HasValue) queryParams["ReceiptNumberTo"] = receiptNumberTo.Value.ToString();
-            if (dateFrom.HasValue) queryParams["DateFrom"] = dateFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss");
-            if (dateTo.HasValue) queryParams["DateTo"] = dateTo.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+            if (dateFrom.HasValue) queryParams["DateFrom"] = dateFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            if (dateTo.HasValue) queryParams["DateTo"] = dateTo.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             if (status.HasValue) queryParams["Status"] = status.Value.ToString();
             if (skip.HasValue) queryParams["Skip"] = skip.Value.ToString();
             if (take.HasValue) queryParams["Take"] = take.Value.ToString();
@@ -792,8 +793,8 @@ namespace Wrap.Devices.Portos
                 ["pageNumber"] = filter.PageNumber.ToString()
             };
 
-            if (filter.From.HasValue) queryParams["from"] = filter.From.Value.ToString("yyyy-MM-ddTHH:mm:ss");
-            if (filter.To.HasValue) queryParams["to"] = filter.To.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+            if (filter.From.HasValue) queryParams["from"] = filter.From.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            if (filter.To.HasValue) queryParams["to"] = filter.To.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             if (!string.IsNullOrEmpty(filter.Type)) queryParams["type"] = filter.Type;
             if (filter.State.HasValue) queryParams["state"] = filter.State.Value.ToString();
             if (!string.IsNullOrEmpty(filter.CashRegisterCode)) queryParams["cashRegisterCode"] = filter.CashRegisterCode;

@@ -455,8 +455,9 @@ namespace Wrap.Devices.Portos
                         {
                             content.Add(NonfiscalReceiptContentFlags.None);
                         }
-                        // Only the last print task is awaited later. Earlier passes in the loop
-                        // are started but not awaited.
+                        // Each pass waits for the print before it; the last print task is
+                        // awaited below.
+                        taskCopy?.GetAwaiter().GetResult();
                         taskCopy = Comm.PrintTextAsync(new TextPrintContextDTO() { CashRegisterCode = Config.EKasaRegisterCode, ContentFlags = content, Text = myText.ToString() }, token);
                     }
                     catch (ApiException)
@@ -837,7 +838,7 @@ namespace Wrap.Devices.Portos
                                 IssueDate = bill.EKasaData.datumParagon ?? DateTime.Now,
                                 ParagonNumber = bill?.EKasaData?.cisloParagon.ToInt(0) ??  0, 
                                 Items = itemList,
-                                RoundingAmount = bill.RoundingTotal.PaymentValue
+                                RoundingAmount = bill.RoundingTotal?.PaymentValue ?? 0
                             };
                             if (payments != null)
                             {

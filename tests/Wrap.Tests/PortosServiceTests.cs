@@ -148,7 +148,8 @@ public sealed class PortosServiceTests : IAsyncLifetime
         var paragon = Fiscal((1, 3m));
         paragon.EKasaData!.cisloParagon = "12";
         paragon.EKasaData.datumParagon = new DateTime(2026, 12, 1, 10, 0, 0);
-        driver.SendBill(paragon);
+        paragon.RoundingTotal = null!;
+        Assert.True(driver.SendBill(paragon));
 
         var invoice = new Bill { EKasaData = EKasaData.Empty, BillType = BillType.Invoice };
         invoice.BillItems.Add(new BillItem { Name = "Úhrada", Quantity = 1, UnitPrice = 10m, Price = 10m, DocumentLink = "FV-7" });

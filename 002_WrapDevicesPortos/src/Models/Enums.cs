@@ -107,29 +107,29 @@ namespace Wrap.Devices.Portos.Models
         /// Each member carries an explicit lower-camel name attribute. Keep these attributes when
         /// adding members.
         /// </summary>
-        [JsonPropertyName("pending")]
+        [JsonStringEnumMemberName("pending")]
         Pending,
-        [JsonPropertyName("partiallyPaid")]
+        [JsonStringEnumMemberName("partiallyPaid")]
         PartiallyPaid,
-        [JsonPropertyName("paid")]
+        [JsonStringEnumMemberName("paid")]
         Paid,
-        [JsonPropertyName("overpaid")]
+        [JsonStringEnumMemberName("overpaid")]
         Overpaid,
-        [JsonPropertyName("expired")]
+        [JsonStringEnumMemberName("expired")]
         Expired,
     }
 
     [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum QrPaymentLinkSchemeProvider
     {
-        [JsonPropertyName("payme")]
+        [JsonStringEnumMemberName("payme")]
         Payme,
     }
 
     [JsonConverter(typeof(JsonStringEnumConverter))]
     public enum QrPaymentRendererName
     {
-        [JsonPropertyName("posPrinter")]
+        [JsonStringEnumMemberName("posPrinter")]
         PosPrinter,
     }
 

@@ -229,6 +229,8 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
 
         app.MapPost("/api/v1/payments/qr", (JsonObject body) =>
         {
+            if ((string?)body["scheme"] != "payme")
+                return Problem(400, -400, "Unknown QR payment scheme.");
             var id = Guid.NewGuid().ToString("N");
             var payment = new JsonObject { ["id"] = id, ["amount"] = body["amount"]?.DeepClone(), ["status"] = "pending", ["link"] = $"https://payme.sk/?V=1&AM={(decimal?)body["amount"] ?? 0:0.00}&PI={id}" };
             lock (gate)
@@ -236,7 +238,9 @@ public sealed class PortosServiceStandIn : IAsyncDisposable
             return Json(payment);
         });
         app.MapGet("/api/v1/payments/qr/{id}", (string id) => QrPayment(id, p => Json(p)));
-        app.MapPost("/api/v1/payments/qr/{id}/render", (string id) => QrPayment(id, p => { Print("QR " + p["link"]); return Json(JsonValue.Create(true)); }));
+        app.MapPost("/api/v1/payments/qr/{id}/render", (string id, JsonObject body) => (string?)body["renderer"] != "posPrinter"
+            ? Problem(400, -400, "Unknown QR code renderer.")
+            : QrPayment(id, p => { Print("QR " + p["link"]); return Json(JsonValue.Create(true)); }));
         app.MapPost("/api/v1/payments/qr/{id}/print_non_delivery_notice", (string id) => QrPayment(id, p => { Print("Oznámenie o nedoručení platby " + p["amount"]); return Json(new JsonObject { ["printed"] = true }); }));
 
         const string queuePath = "/api/v1/queue/items/unprocessed";
