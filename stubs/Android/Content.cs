@@ -53,5 +53,7 @@ namespace Android.Content
         public abstract ComponentName? StartService(Intent service);
 
         public abstract bool BindService(Intent service, IServiceConnection conn, Bind flags);
+
+        public abstract void UnbindService(IServiceConnection conn);
     }
 }

@@ -65,6 +65,9 @@ public class WoyouPrinterTests
         Assert.Equal("Out of paper, code: 4", ex.Message);
         Assert.True(ex.ShowBallon);
         Assert.Empty(service.Printed);
+
+        IDevicePrinterService unbound = new ZenvotraPrinterDroid();
+        Assert.Equal("No answer from the printer, code: 0", Assert.Throws<MessageException>(() => unbound.SendData(new List<byte> { 1 })).Message);
     }
 
     [Theory]

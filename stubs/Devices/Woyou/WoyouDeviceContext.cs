@@ -10,6 +10,9 @@ public class WoyouDeviceContext : Context
     public const string ServicePackage = "woyou.aidlservice.jiuiv5";
     public const string ServiceAction = "woyou.aidlservice.jiuiv5.IWoyouService";
 
+    // Connections stay registered until unbound, also when the bind failed.
+    private readonly List<IServiceConnection> bound = new();
+
     public WoyouDeviceContext(WoyouPrinterService printerService)
     {
         PrinterService = printerService;
@@ -29,11 +32,18 @@ public class WoyouDeviceContext : Context
 
     public override bool BindService(Intent service, IServiceConnection conn, Bind flags)
     {
+        bound.Add(conn);
         if (!Offers(service) || (!ServiceStarted && !flags.HasFlag(Bind.AutoCreate)))
             return false;
         ServiceStarted = true;
         conn.OnServiceConnected(new ComponentName(ServicePackage, nameof(WoyouPrinterService)), RemoteBinder.Across(PrinterService)!);
         return true;
+    }
+
+    public override void UnbindService(IServiceConnection conn)
+    {
+        if (!bound.Remove(conn))
+            throw new ArgumentException("Service not registered: " + conn);
     }
 
     private static bool Offers(Intent intent) => intent.Package == ServicePackage && intent.Action == ServiceAction;

@@ -789,6 +789,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -805,6 +806,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -898,6 +900,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -915,6 +918,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data_.Recycle();
 				}
 			}
@@ -932,6 +936,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -949,6 +954,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -966,6 +972,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -983,6 +990,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1002,6 +1010,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1021,6 +1030,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1038,6 +1048,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1059,6 +1070,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data_.Recycle();
 				}
 			}
@@ -1078,6 +1090,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data_.Recycle();
 				}
 			}
@@ -1095,6 +1108,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1110,6 +1124,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1126,6 +1141,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1161,6 +1177,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1198,6 +1215,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1214,6 +1232,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1234,6 +1253,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data_.Recycle();
 				}
 			}
@@ -1291,6 +1311,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1326,6 +1347,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1347,6 +1369,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data_.Recycle();
 				}
 			}
@@ -1364,6 +1387,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1380,6 +1404,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1397,6 +1422,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1415,6 +1441,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1433,6 +1460,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}
@@ -1478,6 +1506,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data_.Recycle();
 				}
 			}
@@ -1500,6 +1529,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				}
 				finally
 				{
+					reply.Recycle();
 					data.Recycle();
 				}
 			}

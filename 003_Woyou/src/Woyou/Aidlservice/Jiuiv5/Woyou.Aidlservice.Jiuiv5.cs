@@ -149,6 +149,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 					// there surface here.
 					_reply.ReadException ();
 				} finally {
+					_reply.Recycle ();
 					_data.Recycle ();
 				}
 			}
@@ -163,6 +164,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 					remote.Transact (ICallbackStub.TransactionOnReturnString, _data, _reply, 0);
 					_reply.ReadException ();
 				} finally {
+					_reply.Recycle ();
 					_data.Recycle ();
 				}
 			}
@@ -180,6 +182,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 					remote.Transact (ICallbackStub.TransactionOnRaiseException, _data, _reply, 0);
 					_reply.ReadException ();
 				} finally {
+					_reply.Recycle ();
 					_data.Recycle ();
 				}
 			}
@@ -195,6 +198,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 					remote.Transact (ICallbackStub.TransactionOnPrintResult, _data, _reply, 0);
 					_reply.ReadException ();
 				} finally {
+					_reply.Recycle ();
 					_data.Recycle ();
 				}
 			}
@@ -293,6 +297,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 					remote.Transact (ILcdCallbackStub.TransactionOnRunResult, _data, _reply, 0);
 					_reply.ReadException ();
 				} finally {
+					_reply.Recycle ();
 					_data.Recycle ();
 				}
 			}
@@ -383,6 +388,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 					remote.Transact (ITaxStub.TransactionOnDataResult, _data, _reply, 0);
 					_reply.ReadException ();
 				} finally {
+					_reply.Recycle ();
 					_data.Recycle ();
 				}
 			}

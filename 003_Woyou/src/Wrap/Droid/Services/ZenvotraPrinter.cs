@@ -15,6 +15,7 @@ namespace Wrap.Droid.Services
         readonly string TAG = nameof(ZenvotraPrinterDroid);
 
         WoyouServiceConnection serviceConn;
+        Context? boundContext;
         /// <summary>
         /// Null until the service connection is established, so every call below is silently
         /// skipped while unbound.
@@ -23,6 +24,8 @@ namespace Wrap.Droid.Services
 
         public void Init(Context context)
         {
+            // A binding from an earlier Init is released before the new one is made.
+            boundContext?.UnbindService(serviceConn);
             // Bind Zenvotra Print Service (Important)
             serviceConn = new WoyouServiceConnection();
             Intent intent = new Intent();
@@ -32,12 +35,15 @@ namespace Wrap.Droid.Services
             // AutoCreate also creates it if needed.
             context.StartService(intent);
             context.BindService(intent, serviceConn, Bind.AutoCreate);
+            boundContext = context;
         }
         
         public void Dispose()
         {
             // The service is released before the connection that supplies it.
             woyouService?.Dispose();
+            boundContext?.UnbindService(serviceConn);
+            boundContext = null;
             serviceConn?.Dispose();
         }
 
@@ -93,13 +99,14 @@ namespace Wrap.Droid.Services
             {
                 var printCallback = new PrintCallback();
                 // The send and the polling run on a pool thread and Wait() blocks the caller until
-                // the callback reports or about 10 seconds pass, checked every 500 ms.
+                // the callback reports or about 10 seconds pass, checked every 500 ms. With no
+                // service bound nothing is sent, so there is nothing to wait for.
                 Task.Run(() =>
                 {
                     int timeout = 10 * 1000; // 10 sec
                     this.woyouService?.SendRAWData(data, printCallback);
 
-                    if (!printCallback.isSuccess.HasValue)
+                    if (!printCallback.isSuccess.HasValue && this.woyouService != null)
                     {
                         var dateTimeout = DateTime.Now.AddMilliseconds(timeout);
                         do
@@ -109,12 +116,13 @@ namespace Wrap.Droid.Services
                     }
                 }).Wait();
 
-                // isSuccess null (no callback before the timeout) gives a null isError, which
-                // counts as no error, so a print that never reports back is treated as done.
+                // isSuccess null (no service bound, or no callback before the timeout) gives a
+                // null isError, which counts as an error, so a print that never reports back is
+                // not treated as done.
                 bool? isError = !printCallback.isSuccess;
-                if (isError ?? false)
+                if (isError ?? true)
                 {
-                    throw new MessageException($"{printCallback.msg}, code: {printCallback.code}", TraceEventType.Information, false) { ShowBallon = true, EventTypeApp = TraceEventType.Information };
+                    throw new MessageException($"{(printCallback.isSuccess.HasValue ? printCallback.msg : "No answer from the printer")}, code: {printCallback.code}", TraceEventType.Information, false) { ShowBallon = true, EventTypeApp = TraceEventType.Information };
                 }
             }
             catch (Exception ex)
