@@ -1,6 +1,7 @@
 // Stand-in for the bank's MQTT broker: MQTTnet.Server listening with TLS 1.2 on 127.0.0.1, its
 // server certificate issued by the project's stand-in CA (or another CA that a test gives) for
-// localhost (or another host name that a test gives), and requiring a client certificate that chains to the stand-in CA.
+// localhost (or another host name that a test gives), and requiring a client certificate that
+// chains to the stand-in CA.
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Authentication;
