@@ -305,14 +305,14 @@ internal static class PaymeHtml
     private static void AppendScript(StringBuilder sb, bool addTabLogic, bool addCancelPayment)
     {
         // --- HTML šablóna ---
-        StringBuilder sbsc = new();
+        StringBuilder script = new();
 
-        sbsc.AppendLine("<script>");
+        script.AppendLine("<script>");
         // Width is set to 100% first, then changed to 0% in the next animation frame. If both
         // happened in the same frame the browser would apply only the final value and the bar
         // would jump with no transition. After the given number of seconds the bar is hidden. The
         // default of 5 applies only when no argument is passed.
-        sbsc.AppendLine("""
+        script.AppendLine("""
 
                 function startTimeoutBar(seconds = 5) {
                     const bar = document.getElementById('timeout-bar');
@@ -336,7 +336,7 @@ internal static class PaymeHtml
             // The click handler is attached only when the host has injected
             // AppBridge.cancelPayment. Otherwise the button is hidden, so the same page also works
             // in a plain browser.
-            sbsc.AppendLine("""
+            script.AppendLine("""
 
                 document.addEventListener("DOMContentLoaded", () => {
                     const c = document.getElementById("close");
@@ -354,7 +354,7 @@ internal static class PaymeHtml
         }
         else
         {
-            sbsc.AppendLine("""
+            script.AppendLine("""
 
                 document.addEventListener("DOMContentLoaded", () => {
                     const c = document.getElementById("close");
@@ -376,7 +376,7 @@ internal static class PaymeHtml
             // Each tab click shows its own QR (and data block, where the page has one) and hides
             // the other, and moves the active class. The element ids used here must match the
             // ones written in BuildHtmlQRForDisplay.
-            var v = $$"""
+            script.AppendLine($$"""
 
                document.addEventListener('DOMContentLoaded', () => {
                     const tabPayme = document.getElementById('tab-payme');
@@ -404,13 +404,12 @@ internal static class PaymeHtml
                         if (dataPayme) dataPayme.style.display = 'none';
                     });
                 });
-            """;
-            sbsc.AppendLine(v);
+            """);
         }
 
-        sbsc.AppendLine("</script>");
+        script.AppendLine("</script>");
 
-        sb.AppendLine(sbsc.ToString());
+        sb.AppendLine(script.ToString());
     }
 
     /// <summary>
@@ -422,7 +421,7 @@ internal static class PaymeHtml
         // The media queries adapt one layout from desktop sizes down to very small displays. At
         // the smallest sizes only the QR code, the amount, the close button and a 2 px timeout bar
         // remain.
-        var vvv = """
+        sb.AppendLine("""
 
                 <style>
                 :root{--bg:#0b1220;--text:#fff;--muted:#cbd5e1;--accent:#ffd166;--btn-bg:rgba(255,255,255,0.1);--btn-hover:rgba(255,255,255,0.15);--btn-active:var(--accent);}
@@ -513,8 +512,7 @@ internal static class PaymeHtml
                 }
 
                 </style>
-            """;
-        sb.AppendLine(vvv);
+            """);
     }
 
     // Rozdelí reťazec na skupiny po size znakov (posledná skupina môže byť kratšia)

@@ -41,7 +41,7 @@ internal class PayZenvafenMQTTClient : IDisposable
     private bool isConnected;
     private static bool _isLoggerAttached;
     List<X509Certificate2>? _clientCertCacheCollection;
-    private SlidingBuffer<Action<TransactionStatusMessage>> actualTopics = new SlidingBuffer<Action<TransactionStatusMessage>>(30);
+    private SlidingBuffer<Action<TransactionStatusMessage>> topicCallbacks = new SlidingBuffer<Action<TransactionStatusMessage>>(30);
 
     public PayZenvafenMQTTClient(ConfigPayZenvafen config)
     {
@@ -255,7 +255,7 @@ internal class PayZenvafenMQTTClient : IDisposable
         this.Log($"[INFO] Subscribing to topics... " + topic);
         // The callback is stored in a buffer of 30 entries keyed by topic, so older entries may be
         // pushed out as new topics arrive.
-        actualTopics.Add(topic, action);
+        topicCallbacks.Add(topic, action);
         await this.mqttClient.SubscribeAsync(new MqttTopicFilter[] {
                          new MqttTopicFilterBuilder()
                              .WithTopic(topic)
@@ -270,7 +270,7 @@ internal class PayZenvafenMQTTClient : IDisposable
             return;
         // The callback is removed before unsubscribing, so a message that arrives late finds no
         // callback to run.
-        actualTopics.RemoveById(topic);
+        topicCallbacks.RemoveById(topic);
         Log($"[INFO] Unsubscribing from topic... " + topic);
         await mqttClient!.UnsubscribeAsync(topic).ConfigureAwait(false);
     }
@@ -300,7 +300,7 @@ internal class PayZenvafenMQTTClient : IDisposable
                 // through the base "#" subscription, with no SubscribeTopic call, raise
                 // TransactionStatusChanged but run no callback. The callback also runs when
                 // deserialization gave null or no EndToEndId, so it must accept such a result.
-                actualTopics.FindById(topic)?.Invoke(res);
+                topicCallbacks.FindById(topic)?.Invoke(res);
             }
             else
             {
