@@ -202,8 +202,8 @@ namespace Wrap.Devices.Portos
                 // Free capacity as a percentage with two decimals. Example: total 1000 and used
                 // 250 give 75.00. A total of 0 throws DivideByZeroException.
                 var fiscMemoryUnused = Round( ((decimal)(storage.Capacity.Total - storage.Capacity.Used) / (decimal)storage.Capacity.Total) * 100, 2);
-                string t = string.Format(PortosResources.PortosChduInfo, storage.Product.Name, storage.Product.SerialNumber, storage.Product.VendorName, storage.Product.Version, fiscMemoryUnused.ToString("##0.00"), storage.IsReadOnly ? PortosResources.PortosChduReadOnlyFlag : "");
-                GlobalSarah.ServerManager.LogAction(t);
+                string chduInfo = string.Format(PortosResources.PortosChduInfo, storage.Product.Name, storage.Product.SerialNumber, storage.Product.VendorName, storage.Product.Version, fiscMemoryUnused.ToString("##0.00"), storage.IsReadOnly ? PortosResources.PortosChduReadOnlyFlag : "");
+                GlobalSarah.ServerManager.LogAction(chduInfo);
 
                 // Info objects are filled only on the first full test. Later tests keep the first
                 // values.
@@ -230,29 +230,29 @@ namespace Wrap.Devices.Portos
 
                 GetLastBillNo();
 
-                CertificateInfoDTO? certifI = LowGetCertificateInfo();
-                if (certifI == null)
+                CertificateInfoDTO? certificate = LowGetCertificateInfo();
+                if (certificate == null)
                 {
                     throw ThrowEx(string.Format(PortosResources.PortosCertNotFound, Config.EKasaRegisterCode), null);
                 }
                 // A certificate is refused when it is already past expiry or flagged expired.
                 // Under 31 days left warns. Anything longer is only logged.
-                double certifExpDays = (certifI.ExpirationDate - DateTime.Now).TotalDays;
+                double daysToExpiry = (certificate.ExpirationDate - DateTime.Now).TotalDays;
 
-                if (certifExpDays < 0 || certifI.IsExpired)
+                if (daysToExpiry < 0 || certificate.IsExpired)
                 {
-                    throw ThrowEx(string.Format(PortosResources.PortosCertExpired, certifI.ExpirationDate), null);
+                    throw ThrowEx(string.Format(PortosResources.PortosCertExpired, certificate.ExpirationDate), null);
                 }
 
-                if (certifExpDays < 31)
+                if (daysToExpiry < 31)
                 {
-                    string msg = string.Format(PortosResources.PortosCertExpiresInDays, certifExpDays.ToInt() ?? 0);
+                    string msg = string.Format(PortosResources.PortosCertExpiresInDays, daysToExpiry.ToInt() ?? 0);
                     GlobalSarah.HandleMessage(TraceEventType.Warning, msg, false, true, "Portos");
                     infoOdpoved = new Answer(Command.FPro_TestStatusPrinterEnableStatusBillOpenned, msg, TraceEventType.Warning);
                 }
                 else
                 {
-                    GlobalSarah.HandleMessage(TraceEventType.Warning, string.Format(PortosResources.PortosCertExpiresOn, certifI.ExpirationDate), false, false, "Portos");
+                    GlobalSarah.HandleMessage(TraceEventType.Warning, string.Format(PortosResources.PortosCertExpiresOn, certificate.ExpirationDate), false, false, "Portos");
                 }
 
                 if (Config.ControlPrinterState)
@@ -375,11 +375,11 @@ namespace Wrap.Devices.Portos
                                     // unit 1.80 with discountCash 0.20 and quantity 3 gives unit
                                     // 2.00, line 6.00 and a difference of 0.60 against the
                                     // original 5.40.
-                                    decimal dicsountUnitPrice = unitPrice + Round(item.DiscountItem.discountCash ?? 0, 2);
-                                    decimal dicsountLinePrice = dicsountUnitPrice * (item.Quantity ?? 0);
-                                    priceItemOriginalLine = Round(dicsountLinePrice, 2) - Round(originalLinePrice, 2);
-                                    unitPrice = dicsountUnitPrice;
-                                    linePrice = dicsountLinePrice;
+                                    decimal discountUnitPrice = unitPrice + Round(item.DiscountItem.discountCash ?? 0, 2);
+                                    decimal discountLinePrice = discountUnitPrice * (item.Quantity ?? 0);
+                                    priceItemOriginalLine = Round(discountLinePrice, 2) - Round(originalLinePrice, 2);
+                                    unitPrice = discountUnitPrice;
+                                    linePrice = discountLinePrice;
                                 }
                             }
                         }
@@ -486,7 +486,7 @@ namespace Wrap.Devices.Portos
                 // The bill's Guid goes to the service as the external id of the registration. The
                 // recovery lookup by the same Guid after a failed call depends on this value not
                 // changing between the two.
-                string skrr = bill.Guid;
+                string externalId = bill.Guid;
 
                 if (bill.BillType == BillType.Invoice)
                 {
@@ -515,7 +515,7 @@ namespace Wrap.Devices.Portos
                             ParagonNumber = bill?.EKasaData?.cisloParagon.ToInt(0) ?? 0,
                             IssueDate = bill.EKasaData.datumParagon ?? DateTime.Now
                         };
-                        taskRegister = Comm.RegisterInvoiceParagonReceiptAsync(invoice, skrr, cancellationToken: token);
+                        taskRegister = Comm.RegisterInvoiceParagonReceiptAsync(invoice, externalId, cancellationToken: token);
                     }
                     else
                     {
@@ -525,7 +525,7 @@ namespace Wrap.Devices.Portos
                             CashRegisterCode = Config.EKasaRegisterCode,
                             InvoiceNumber = documentId
                         };
-                        taskRegister = Comm.RegisterInvoiceReceiptAsync(invoice, skrr, cancellationToken: token);
+                        taskRegister = Comm.RegisterInvoiceReceiptAsync(invoice, externalId, cancellationToken: token);
                     }                        
                 }
                 else
@@ -556,11 +556,11 @@ namespace Wrap.Devices.Portos
                                     // Same re-grossing as in the pre-check. The difference becomes
                                     // priceItemOriginalLine, which is emitted as a separate
                                     // Discount item below.
-                                    decimal dicsountUnitPrice = unitPrice + Round(item.DiscountItem.discountCash ?? 0, 2);
-                                    decimal dicsountLinePrice = dicsountUnitPrice * quantity;
-                                    priceItemOriginalLine = Round(dicsountLinePrice, 2) - Round(originalLinePrice, 2);
-                                    unitPrice = dicsountUnitPrice;
-                                    linePrice = dicsountLinePrice;
+                                    decimal discountUnitPrice = unitPrice + Round(item.DiscountItem.discountCash ?? 0, 2);
+                                    decimal discountLinePrice = discountUnitPrice * quantity;
+                                    priceItemOriginalLine = Round(discountLinePrice, 2) - Round(originalLinePrice, 2);
+                                    unitPrice = discountUnitPrice;
+                                    linePrice = discountLinePrice;
                                 }
                             }
 
@@ -857,7 +857,7 @@ namespace Wrap.Devices.Portos
                                 paragon.FooterText = string.Join("", footLines);
                             }
 
-                            taskRegister = Comm.RegisterReceiptAsync<ParagonReceiptDTO>(paragon, skrr, null, token);
+                            taskRegister = Comm.RegisterReceiptAsync<ParagonReceiptDTO>(paragon, externalId, null, token);
                         }
                         else
                         {
@@ -893,7 +893,7 @@ namespace Wrap.Devices.Portos
                                 cashRegisterData.FooterText = string.Join("", footLines);
                             }
 
-                            taskRegister = Comm.RegisterReceiptAsync<CashRegisterReceiptDTO>(cashRegisterData, skrr, printSetUp, token);
+                            taskRegister = Comm.RegisterReceiptAsync<CashRegisterReceiptDTO>(cashRegisterData, externalId, printSetUp, token);
                         }
                     }
                     catch (ApiException)
@@ -907,7 +907,7 @@ namespace Wrap.Devices.Portos
                     }
                 }
             }
-            bool killTask = false;
+            bool lookUpStoredDocument = false;
             try
             {
                 if (isNonFiscal)
@@ -934,7 +934,7 @@ namespace Wrap.Devices.Portos
                         {
                             if (regResult?.Error == null)
                             {
-                                killTask = true;
+                                lookUpStoredDocument = true;
                             }
                         }
                     }
@@ -942,7 +942,7 @@ namespace Wrap.Devices.Portos
             }
             catch (Exception ex)
             {
-                killTask = true;
+                lookUpStoredDocument = true;
                 resultMessage = ex.Message;
                 if(ex.InnerException != null)
                 { 
@@ -951,7 +951,7 @@ namespace Wrap.Devices.Portos
                 eventType = TraceEventType.Error;
                 GlobalSarah.HandleException(ex, false, resultMessage);
             }
-            if (killTask && !isNonFiscal)
+            if (lookUpStoredDocument && !isNonFiscal)
             {
                 if (string.IsNullOrEmpty(docId) || jeUspesnaRegistracia != true)
                 {
@@ -981,9 +981,9 @@ namespace Wrap.Devices.Portos
                 {
                     error = string.IsNullOrEmpty(docId) ? Resources.EKasa_DocumentNotRegistered : Resources.UnknownError;
                 }
-                int codeEr = regResult?.Error?.Code ?? 0;
+                int errorCode = regResult?.Error?.Code ?? 0;
                 eventType = jeUspesnaRegistracia == true ? TraceEventType.Warning : TraceEventType.Error;
-                resultMessage = $"{error}. {codeEr}";
+                resultMessage = $"{error}. {errorCode}";
                 GlobalSarah.HandleException(new MessageException(resultMessage), false, error);
             }
 
@@ -1140,9 +1140,9 @@ namespace Wrap.Devices.Portos
                 {
                     messageType = MessageType.DashLine;
                 }
-                var rr = FormatTextLines(isFiscalMode, messageType, itemText.Text, true, itemText.TextFontAtt);
-                if (rr != null && rr.Count> 0) {
-                    result.AddRange(rr);
+                var textLines = FormatTextLines(isFiscalMode, messageType, itemText.Text, true, itemText.TextFontAtt);
+                if (textLines != null && textLines.Count> 0) {
+                    result.AddRange(textLines);
                 }
             }
 
@@ -1153,20 +1153,20 @@ namespace Wrap.Devices.Portos
         {
             // The line width depends on the font. Text longer than that is cut into chunks of
             // exactly that width.
-            int theChars = FontAttribute.GetLineLength(fa, config.FontALineLength, config.FontBLineLength, config.DisableFormating);
+            int lineLength = FontAttribute.GetLineLength(fa, config.FontALineLength, config.FontBLineLength, config.DisableFormating);
             if (messageType == MessageType.DashLine || messageType == MessageType.DotLine || messageType == MessageType.EmptyLine)
             {
                 if (messageType == MessageType.DashLine)
                 {
-                    textToPrint = ToolsLocal.PadLeft("", theChars, "-");
+                    textToPrint = ToolsLocal.PadLeft("", lineLength, "-");
                 }
                 else if (messageType == MessageType.DotLine)
                 {
-                    textToPrint = ToolsLocal.PadLeft("", theChars, ".");
+                    textToPrint = ToolsLocal.PadLeft("", lineLength, ".");
                 }
                 else if (messageType == MessageType.EmptyLine)
                 {
-                    textToPrint = ToolsLocal.PadLeft("", theChars, " ");
+                    textToPrint = ToolsLocal.PadLeft("", lineLength, " ");
                 }
             }
 
@@ -1199,12 +1199,12 @@ namespace Wrap.Devices.Portos
                         break;
                     }
                     // Example: with width 42, a 100-character line gives 42 + 42 + 16 characters.
-                    if (line.Length <= theChars)
+                    if (line.Length <= lineLength)
                     {
                         break;
                     }
-                    result.Add(FormatToPortos(line.Substring(0, theChars), fa));
-                    line = line.Substring(theChars);
+                    result.Add(FormatToPortos(line.Substring(0, lineLength), fa));
+                    line = line.Substring(lineLength);
                 }
                 if (!isEmptyLine)
                 {
@@ -1216,20 +1216,20 @@ namespace Wrap.Devices.Portos
         }
         string FormatText(bool isFiscalMode, MessageType messageType, string textToPrint, bool printIfEmpty, FontAttribute fa)
         {
-            int theChars = FontAttribute.GetLineLength(fa, config.FontALineLength, config.FontBLineLength, config.DisableFormating);
+            int lineLength = FontAttribute.GetLineLength(fa, config.FontALineLength, config.FontBLineLength, config.DisableFormating);
             if (messageType == MessageType.DashLine || messageType == MessageType.DotLine || messageType == MessageType.EmptyLine)
             {
                 if (messageType == MessageType.DashLine)
                 {
-                    textToPrint = ToolsLocal.PadLeft("", theChars, "-");
+                    textToPrint = ToolsLocal.PadLeft("", lineLength, "-");
                 }
                 else if (messageType == MessageType.DotLine)
                 {
-                    textToPrint = ToolsLocal.PadLeft("", theChars, ".");
+                    textToPrint = ToolsLocal.PadLeft("", lineLength, ".");
                 }
                 else if (messageType == MessageType.EmptyLine)
                 {
-                    textToPrint = ToolsLocal.PadLeft("", theChars, " ");
+                    textToPrint = ToolsLocal.PadLeft("", lineLength, " ");
                 }
             }
             
@@ -1252,12 +1252,12 @@ namespace Wrap.Devices.Portos
                         isEmptyLine = true;
                         break;
                     }
-                    if (line.Length <= theChars)
+                    if (line.Length <= lineLength)
                     {
                         break;
                     }
-                    result.Add(FormatToPortos(line.Substring(0, theChars), fa));
-                    line = line.Substring(theChars);
+                    result.Add(FormatToPortos(line.Substring(0, lineLength), fa));
+                    line = line.Substring(lineLength);
                 }
                 if (!isEmptyLine)
                 {
@@ -1818,36 +1818,36 @@ namespace Wrap.Devices.Portos
             CommandReturnInfo result = new CommandReturnInfo();
             try
             {
-                CashRegisterLocationBaseDTO everLocation;
+                CashRegisterLocationBaseDTO location;
                 switch (ekasaLocation.Type)
                 {
                     case EKasaLocationType.GpsLocation:
                         {
                             GeoCoordinatesDTO a = new() { Longitude = ekasaLocation.Longitude, Latitude = ekasaLocation.Latitude };
-                            everLocation = new CashRegisterGpsLocationDTO() { Location = a };
+                            location = new CashRegisterGpsLocationDTO() { Location = a };
                         }
                         break;
                     case EKasaLocationType.StreetLocation:
                         {
                             PhysicalAddressDTO a = new() { StreetName = ekasaLocation.StreetName ?? "", Municipality = ekasaLocation.Municipality ?? "", BuildingNumber = ekasaLocation.BuildingNumber ?? "", PostalCode = ekasaLocation.PostalCode ?? "", PropertyRegistrationNumber = ekasaLocation?.PropertyRegNumber?.ToLong() };
-                            everLocation = new CashRegisterPhysicalAddressLocationDTO() { Location = a };
+                            location = new CashRegisterPhysicalAddressLocationDTO() { Location = a };
                         }
                         break;
                     case EKasaLocationType.OtherLocation:
                         {
                             OtherLocationDTO a = new() { Value = ekasaLocation.Description ?? "" };
-                            everLocation = new CashRegisterOtherLocationDTO() { Location = a };
+                            location = new CashRegisterOtherLocationDTO() { Location = a };
                         }
                         break;
                     default:
                         throw ThrowEx(string.Format(PortosResources.PortosUnknownLocationType, ekasaLocation.Type));
                 }
-                everLocation.CashRegisterCode = Config.EKasaRegisterCode;
+                location.CashRegisterCode = Config.EKasaRegisterCode;
                 RegisterLocationResultDTO? resultData = null;
                 using (var cts = _ctsm.GetNew())
                 {
-                    string externID = Guid.NewGuid().ToString();
-                    resultData = Comm.RegisterLocationAsync(everLocation, externID, cts.Token).GetAwaiter().GetResult().Response;
+                    string externalId = Guid.NewGuid().ToString();
+                    resultData = Comm.RegisterLocationAsync(location, externalId, cts.Token).GetAwaiter().GetResult().Response;
                     cts.Cancel();
                 }
                 // A missing success flag counts as success, but only if the service returned a

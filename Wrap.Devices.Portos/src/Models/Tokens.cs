@@ -211,14 +211,14 @@ namespace Wrap.Devices.Portos.Models
             if (string.IsNullOrEmpty(tokenString))
                 throw new ArgumentNullException(nameof(tokenString));
 
-            if (!tokenString.StartsWith('\x1A') || !tokenString.EndsWith('\x1A'))
+            if (!tokenString.StartsWith(TokenChars.SUB) || !tokenString.EndsWith(TokenChars.SUB))
                 throw new ArgumentException("Token musí byť ohraničený SUB znakmi", nameof(tokenString));
 
             // Odstránime SUB znaky a rozdelíme podľa Record Separator (ASCII 30)
-            var cleanToken = tokenString.Trim('\x1A');
+            var cleanToken = tokenString.Trim(TokenChars.SUB);
             // Split always returns at least one element, so parts[0] exists even for a token that
             // holds only the two SUB characters.
-            var parts = cleanToken.Split('\x1E');
+            var parts = cleanToken.Split(TokenChars.RS);
 
             if (parts.Length == 0)
                 throw new ArgumentException("Token musí obsahovať identifikátor", nameof(tokenString));
@@ -233,7 +233,7 @@ namespace Wrap.Devices.Portos.Models
             {
                 // Only the text before the second Unit Separator becomes the value, and anything
                 // after it is dropped. A part with no separator gets an empty value.
-                var paramParts = parts[i].Split('\x1F');
+                var paramParts = parts[i].Split(TokenChars.US);
                 var key = paramParts[0];
                 var value = paramParts.Length > 1 ? paramParts[1] : string.Empty;
                 // If a key appears more than once, the last occurrence wins.
