@@ -41,9 +41,9 @@ namespace Woyou.Aidlservice.Jiuiv5
 			// In the same process the binder is this stub itself, so it is returned as is and
 			// calls run directly, with no parcel in between.
 			IInterface iin = obj.QueryLocalInterface(descriptor);
-			if (iin != null && (iin is IWoyouService))
+			if (iin is IWoyouService service)
 			{
-				return ((IWoyouService)iin);
+				return service;
 			}
 			// Any other binder belongs to another process and is wrapped so that each call is
 			// marshalled through Transact.
@@ -160,7 +160,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 		/// </summary>
 		protected override bool OnTransact(int code, Parcel data, Parcel reply, [GeneratedEnum] int flags)
 		{
-			switch ((int)code)
+			switch (code)
 			{
 				// This is the system's standard query for the interface name. It is answered
 				// without the token check, since the caller does not yet know the descriptor.
@@ -174,14 +174,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 					// Throws if the parcel's leading token is not this descriptor. This stops a
 					// parcel meant for another interface from being read as this one.
 					data.EnforceInterface(descriptor);
-					string packageName = null;
-					packageName = data.ReadString();
-					byte[] databytes = null;
-					databytes = data.CreateByteArray();
-					int offset = 0;
-					offset = data.ReadInt();
-					int length = 0;
-					length = data.ReadInt();
+					string packageName = data.ReadString();
+					byte[] databytes = data.CreateByteArray();
+					int offset = data.ReadInt();
+					int length = data.ReadInt();
 					// The whole array comes across, and offset and length are passed through
 					// untouched. Choosing which slice of the array to use is left to the
 					// implementation.
@@ -216,10 +212,9 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrinterInit:
 				{
 					data.EnforceInterface(descriptor);
-					ICallback callback = null;
 					// A caller may send a null binder for "no callback". AsInterface then yields
 					// null, so implementations must accept a null callback.
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrinterInit(callback);
 					reply.WriteNoException();
 					return true;
@@ -227,8 +222,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrinterSelfChecking:
 				{
 					data.EnforceInterface(descriptor);
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrinterSelfChecking(callback);
 					reply.WriteNoException();
 					return true;
@@ -268,10 +262,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionLineWrap:
 				{
 					data.EnforceInterface(descriptor);
-					int n = 0;
-					n = data.ReadInt();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					int n = data.ReadInt();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					LineWrap(n, callback);
 					reply.WriteNoException();
 					data.WriteInt(n);
@@ -280,10 +272,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendRAWData:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] dataArg0 = null;
-					dataArg0 = data.CreateByteArray();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					byte[] dataArg0 = data.CreateByteArray();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					SendRAWData(dataArg0, callback);
 					reply.WriteNoException();
 					return true;
@@ -291,10 +281,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSetAlignment:
 				{
 					data.EnforceInterface(descriptor);
-					int alignment = 0;
-					alignment = data.ReadInt();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					int alignment = data.ReadInt();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					SetAlignment(alignment, callback);
 					reply.WriteNoException();
 					data.WriteInt(alignment);
@@ -303,10 +291,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSetFontName:
 				{
 					data.EnforceInterface(descriptor);
-					string typeface = null;
-					typeface = data.ReadString();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string typeface = data.ReadString();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					SetFontName(typeface, callback);
 					reply.WriteNoException();
 					data.WriteString(typeface);
@@ -315,10 +301,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSetFontSize:
 				{
 					data.EnforceInterface(descriptor);
-					float fontsize = 0;
-					fontsize = data.ReadFloat();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					float fontsize = data.ReadFloat();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					SetFontSize(fontsize, callback);
 					reply.WriteNoException();
 					data.WriteFloat(fontsize);
@@ -327,10 +311,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintText:
 				{
 					data.EnforceInterface(descriptor);
-					string text = null;
-					text = data.ReadString();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string text = data.ReadString();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintText(text, callback);
 					reply.WriteNoException();
 					data.WriteString(text);
@@ -339,14 +321,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintTextWithFont:
 				{
 					data.EnforceInterface(descriptor);
-					string text = null;
-					text = data.ReadString();
-					string typeface = null;
-					typeface = data.ReadString();
-					float fontsize = 0;
-					fontsize = data.ReadFloat();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string text = data.ReadString();
+					string typeface = data.ReadString();
+					float fontsize = data.ReadFloat();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintTextWithFont(text, typeface, fontsize, callback);
 					reply.WriteNoException();
 					data.WriteString(text);
@@ -357,14 +335,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintColumnsText:
 				{
 					data.EnforceInterface(descriptor);
-					string[] colsTextArr = null;
-					colsTextArr = data.CreateStringArray();
-					int[] colsWidthArr = null;
-					colsWidthArr = data.CreateIntArray();
-					int[] colsAlign = null;
-					colsAlign = data.CreateIntArray();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string[] colsTextArr = data.CreateStringArray();
+					int[] colsWidthArr = data.CreateIntArray();
+					int[] colsAlign = data.CreateIntArray();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintColumnsText(colsTextArr, colsWidthArr, colsAlign, callback);
 					reply.WriteNoException();
 					return true;
@@ -372,10 +346,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintBitmap:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] databitmap = null;
-					databitmap = data.CreateByteArray();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					byte[] databitmap = data.CreateByteArray();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintBitmap(databitmap, callback);
 					reply.WriteNoException();
 					return true;
@@ -383,18 +355,12 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintBarCode:
 				{
 					data.EnforceInterface(descriptor);
-					string dataArg0 = null;
-					dataArg0 = data.ReadString();
-					int symbology = 0;
-					symbology = data.ReadInt();
-					int height = 0;
-					height = data.ReadInt();
-					int width = 0;
-					width = data.ReadInt();
-					int textposition = 0;
-					textposition = data.ReadInt();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string dataArg0 = data.ReadString();
+					int symbology = data.ReadInt();
+					int height = data.ReadInt();
+					int width = data.ReadInt();
+					int textposition = data.ReadInt();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintBarCode(dataArg0, symbology, height, width, textposition, callback);
 					reply.WriteNoException();
 					data.WriteString(dataArg0);
@@ -407,14 +373,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintQRCode:
 				{
 					data.EnforceInterface(descriptor);
-					string dataArg0 = null;
-					dataArg0 = data.ReadString();
-					int modulesize = 0;
-					modulesize = data.ReadInt();
-					int errorlevel = 0;
-					errorlevel = data.ReadInt();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string dataArg0 = data.ReadString();
+					int modulesize = data.ReadInt();
+					int errorlevel = data.ReadInt();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintQRCode(dataArg0, modulesize, errorlevel, callback);
 					reply.WriteNoException();
 					data.WriteString(dataArg0);
@@ -425,10 +387,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintOriginalText:
 				{
 					data.EnforceInterface(descriptor);
-					string text = null;
-					text = data.ReadString();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string text = data.ReadString();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintOriginalText(text, callback);
 					reply.WriteNoException();
 					data.WriteString(text);
@@ -444,8 +404,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionCutPaper:
 				{
 					data.EnforceInterface(descriptor);
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					CutPaper(callback);
 					reply.WriteNoException();
 					return true;
@@ -461,8 +420,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionOpenDrawer:
 				{
 					data.EnforceInterface(descriptor);
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					OpenDrawer(callback);
 					reply.WriteNoException();
 					return true;
@@ -478,9 +436,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionEnterPrinterBuffer:
 				{
 					data.EnforceInterface(descriptor);
-					bool clean = false;
 					// Any nonzero int counts as true, matching the 1/0 the Proxy writes.
-					clean = (0 != data.ReadInt());
+					bool clean = (0 != data.ReadInt());
 					EnterPrinterBuffer(clean);
 					reply.WriteNoException();
 					return true;
@@ -488,8 +445,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionExitPrinterBuffer:
 				{
 					data.EnforceInterface(descriptor);
-					bool commit = false;
-					commit = (0 != data.ReadInt());
+					bool commit = (0 != data.ReadInt());
 					ExitPrinterBuffer(commit);
 					reply.WriteNoException();
 					return true;
@@ -497,12 +453,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionTax:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] dataArg0 = null;
-					dataArg0 = data.CreateByteArray();
-					ITax callback = null;
+					byte[] dataArg0 = data.CreateByteArray();
 					// This call alone takes an ITax callback rather than ICallback, so it is
 					// unwrapped with that interface's stub.
-					callback = ITaxStub.AsInterface(data.ReadStrongBinder());
+					ITax callback = ITaxStub.AsInterface(data.ReadStrongBinder());
 					Tax(dataArg0, callback);
 					reply.WriteNoException();
 					return true;
@@ -526,14 +480,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintColumnsString:
 				{
 					data.EnforceInterface(descriptor);
-					string[] colsTextArr = null;
-					colsTextArr = data.CreateStringArray();
-					int[] colsWidthArr = null;
-					colsWidthArr = data.CreateIntArray();
-					int[] colsAlign = null;
-					colsAlign = data.CreateIntArray();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					string[] colsTextArr = data.CreateStringArray();
+					int[] colsWidthArr = data.CreateIntArray();
+					int[] colsAlign = data.CreateIntArray();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintColumnsString(colsTextArr, colsWidthArr, colsAlign, callback);
 					reply.WriteNoException();
 					return true;
@@ -549,8 +499,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDCommand:
 				{
 					data.EnforceInterface(descriptor);
-					int flag = 0;
-					flag = data.ReadInt();
+					int flag = data.ReadInt();
 					SendLCDCommand(flag);
 					reply.WriteNoException();
 					return true;
@@ -558,12 +507,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDString:
 				{
 					data.EnforceInterface(descriptor);
-					string dataArg0 = null;
-					dataArg0 = data.ReadString();
-					ILcdCallback callback = null;
+					string dataArg0 = data.ReadString();
 					// The display calls take an ILcdCallback, a different callback interface from
 					// the printing calls.
-					callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
+					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
 					SendLCDString(dataArg0, callback);
 					reply.WriteNoException();
 					data.WriteStrongBinder(callback != null ? callback.AsBinder() : null);
@@ -572,10 +519,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDBitmap:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] databitmap = null;
-					databitmap = data.CreateByteArray();
-					ILcdCallback callback = null;
-					callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
+					byte[] databitmap = data.CreateByteArray();
+					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
 					SendLCDBitmap(databitmap, callback);
 					reply.WriteNoException();
 					data.WriteStrongBinder(callback != null ? callback.AsBinder() : null);
@@ -584,8 +529,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionCommitPrinterBufferWithCallback:
 				{
 					data.EnforceInterface(descriptor);
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					CommitPrinterBufferWithCallback(callback);
 					reply.WriteNoException();
 					return true;
@@ -593,10 +537,8 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionExitPrinterBufferWithCallback:
 				{
 					data.EnforceInterface(descriptor);
-					bool commit = false;
-					commit = (0 != data.ReadInt());
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					bool commit = (0 != data.ReadInt());
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					ExitPrinterBufferWithCallback(commit, callback);
 					reply.WriteNoException();
 					return true;
@@ -604,12 +546,9 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDDoubleString:
 				{
 					data.EnforceInterface(descriptor);
-					string topText = null;
-					topText = data.ReadString();
-					string bottomText = null;
-					bottomText = data.ReadString();
-					ILcdCallback callback = null;
-					callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
+					string topText = data.ReadString();
+					string bottomText = data.ReadString();
+					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
 					SendLCDDoubleString(topText, bottomText, callback);
 					reply.WriteNoException();
 					data.WriteStrongBinder(callback != null ? callback.AsBinder() : null);
@@ -618,12 +557,9 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintBitmapCustom:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] databitmap = null;
-					databitmap = data.CreateByteArray();
-					int type = 0;
-					type = data.ReadInt();
-					ICallback callback = null;
-					callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
+					byte[] databitmap = data.CreateByteArray();
+					int type = data.ReadInt();
+					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
 					PrintBitmapCustom(databitmap, type, callback);
 					reply.WriteNoException();
 					return true;
@@ -639,16 +575,12 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDFillString:
 				{
 					data.EnforceInterface(descriptor);
-					string data_ = null;
-					data_ = data.ReadString();
-					int size = 0;
-					size = data.ReadInt();
-					bool fill = false;
+					string data_ = data.ReadString();
+					int size = data.ReadInt();
 					// The bool is read after size because the Proxy writes size first. The two
 					// must keep the same order.
-					fill = (0 != data.ReadInt());
-					ILcdCallback callback = null;
-					callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
+					bool fill = (0 != data.ReadInt());
+					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
 					SendLCDFillString(data_, size, fill, callback);
 					reply.WriteNoException();
 					data.WriteInt(size);
@@ -659,12 +591,9 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDMultiString:
 				{
 					data.EnforceInterface(descriptor);
-					string[] text_ = null;
-					text_ = data.CreateStringArray();
-					int[] align = null;
-					align = data.CreateIntArray();
-					ILcdCallback callback = null;
-					callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
+					string[] text_ = data.CreateStringArray();
+					int[] align = data.CreateIntArray();
+					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
 					SendLCDMultiString(text_, align, callback);
 					reply.WriteNoException();
 					data.WriteStrongBinder(callback != null ? callback.AsBinder() : null);

@@ -20,10 +20,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 		/// Transaction codes are positional and shared with the remote side. Renumbering or
 		/// reordering them sends calls to the wrong method.
 		/// </summary>
-		internal const int TransactionOnRunResult = 1;
-		internal const int TransactionOnReturnString = 2;
-		internal const int TransactionOnRaiseException = 3;
-		internal const int TransactionOnPrintResult = 4;
+		internal const int TransactionOnRunResult = IBinder.FirstCallTransaction + 0;
+		internal const int TransactionOnReturnString = IBinder.FirstCallTransaction + 1;
+		internal const int TransactionOnRaiseException = IBinder.FirstCallTransaction + 2;
+		internal const int TransactionOnPrintResult = IBinder.FirstCallTransaction + 3;
 
 	    public ICallbackStub ()
         {
@@ -39,8 +39,8 @@ namespace Woyou.Aidlservice.Jiuiv5
             // A non-null result means the binder lives in this process. Calls then go straight to
             // the object, with no parcel marshalling.
             var iin = obj.QueryLocalInterface (descriptor);
-            if (((iin is null) == false) && (iin is ICallback))
-                return (ICallback) iin;
+            if (iin is ICallback callback)
+                return callback;
             // A binder from another process gets wrapped, so each call becomes a Transact on it.
             return new ICallbackStub.Proxy (obj);
         }
@@ -52,7 +52,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 			switch (code) {
 			// This code is the Binder interface query transaction. It answers with the descriptor
 			// without checking a token, so callers can learn which interface this binder serves.
-			case 1598968902: {
+			case IBinder.InterfaceTransaction: {
 				reply.WriteString (descriptor);
 				return true;
 			}
@@ -61,45 +61,39 @@ namespace Woyou.Aidlservice.Jiuiv5
 				// This must run before any read. The interface token sits at the front of the
 				// parcel, ahead of the arguments.
 				data.EnforceInterface (descriptor);
-				bool _arg0;
 				// A boolean travels as an int. Any nonzero value reads as true, and the proxy
 				// always writes 1 or 0.
-				_arg0 = (data.ReadInt () != 0);
-				this.OnRunResult (_arg0);
-				data.WriteInt ((_arg0) ? (1) : (0));
+				bool isSuccess = (data.ReadInt () != 0);
+				this.OnRunResult (isSuccess);
+				data.WriteInt ((isSuccess) ? (1) : (0));
 				return true;
 			}
 
 			case TransactionOnReturnString: {
 				data.EnforceInterface (descriptor);
-				string _arg0;
-				_arg0 = data.ReadString ();
-				this.OnReturnString (_arg0);
-				data.WriteString (_arg0);
+				string result = data.ReadString ();
+				this.OnReturnString (result);
+				data.WriteString (result);
 				return true;
 			}
 			
 			case TransactionOnRaiseException: {
 				data.EnforceInterface (descriptor);
-				int _arg0;
-				_arg0 = data.ReadInt ();
-				string _arg1;
-				_arg1 = data.ReadString ();
-				this.OnRaiseException (_arg0, _arg1);
-				data.WriteInt (_arg0);
-				data.WriteString (_arg1);
+				int resultCode = data.ReadInt ();
+				string msg = data.ReadString ();
+				this.OnRaiseException (resultCode, msg);
+				data.WriteInt (resultCode);
+				data.WriteString (msg);
 				return true;
 			}
 			
 			case TransactionOnPrintResult: {
 				data.EnforceInterface (descriptor);
-				int _arg0;
-				_arg0 = data.ReadInt ();
-				string _arg1;
-				_arg1 = data.ReadString ();
-				this.OnPrintResult (_arg0, _arg1);
-				data.WriteInt (_arg0);
-				data.WriteString (_arg1);
+				int resultCode = data.ReadInt ();
+				string msg = data.ReadString ();
+				this.OnPrintResult (resultCode, msg);
+				data.WriteInt (resultCode);
+				data.WriteString (msg);
 				return true;
 			}
 
@@ -229,7 +223,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 	public abstract class ILcdCallbackStub : Binder, IInterface, IJavaObject, IDisposable, ILcdCallback
 	{
 		private const string descriptor = "woyou.aidlservice.jiuiv5.ILcdCallback";
-		internal const int TransactionOnRunResult = 1;
+		internal const int TransactionOnRunResult = IBinder.FirstCallTransaction + 0;
 
 	    public ILcdCallbackStub ()
         {
@@ -240,8 +234,8 @@ namespace Woyou.Aidlservice.Jiuiv5
             if (obj == null)
                 return null;
             var iin = obj.QueryLocalInterface (descriptor);
-            if (((iin is null) == false) && (iin is ILcdCallback))
-                return (ILcdCallback) iin;
+            if (iin is ILcdCallback callback)
+                return callback;
             return new ILcdCallbackStub.Proxy (obj);
         }
 		public IBinder AsBinder()		{
@@ -250,17 +244,16 @@ namespace Woyou.Aidlservice.Jiuiv5
 		protected override bool OnTransact (int code, Parcel data, Parcel reply, int flags)
 		{ 
 			switch (code) {
-			case 1598968902: {
+			case IBinder.InterfaceTransaction: {
 				reply.WriteString (descriptor);
 				return true;
 			}
 
 			case TransactionOnRunResult: {
 				data.EnforceInterface (descriptor);
-				bool _arg0;
-				_arg0 = (data.ReadInt () != 0);
-				this.OnRunResult (_arg0);
-				data.WriteInt ((_arg0) ? (1) : (0));
+				bool show = (data.ReadInt () != 0);
+				this.OnRunResult (show);
+				data.WriteInt ((show) ? (1) : (0));
 				return true;
 			}
 
@@ -317,7 +310,7 @@ namespace Woyou.Aidlservice.Jiuiv5
 	public abstract class ITaxStub : Binder, IInterface, IJavaObject, IDisposable, ITax
 	{
 		private const string descriptor = "woyou.aidlservice.jiuiv5.ITax";
-		internal const int TransactionOnDataResult = 1;
+		internal const int TransactionOnDataResult = IBinder.FirstCallTransaction + 0;
 
 	    public ITaxStub ()
         {
@@ -328,8 +321,8 @@ namespace Woyou.Aidlservice.Jiuiv5
             if (obj == null)
                 return null;
             var iin = obj.QueryLocalInterface (descriptor);
-            if (((iin is null) == false) && (iin is ITax))
-                return (ITax) iin;
+            if (iin is ITax callback)
+                return callback;
             return new ITaxStub.Proxy (obj);
         }
 		public IBinder AsBinder()		{
@@ -338,18 +331,17 @@ namespace Woyou.Aidlservice.Jiuiv5
 		protected override bool OnTransact (int code, Parcel data, Parcel reply, int flags)
 		{ 
 			switch (code) {
-			case 1598968902: {
+			case IBinder.InterfaceTransaction: {
 				reply.WriteString (descriptor);
 				return true;
 			}
 
 			case TransactionOnDataResult: {
 				data.EnforceInterface (descriptor);
-				byte[] _arg0;
 				// CreateByteArray reads the length-prefixed array written by WriteByteArray. A
 				// null array on the sending side arrives as null here.
-				_arg0 = data.CreateByteArray ();
-				this.OnDataResult (_arg0);
+				byte[] taxData = data.CreateByteArray ();
+				this.OnDataResult (taxData);
 				return true;
 			}
 
