@@ -1,4 +1,4 @@
-using System. Xml. Serialization;
+using System.Xml.Serialization;
 
 namespace EkasaIdentity;
 
@@ -6,7 +6,7 @@ namespace EkasaIdentity;
 /// Root element and namespace must match the issued file exactly, or XmlSerializer rejects it on
 /// read. Child elements bind by property name in this namespace.
 /// </summary>
-[XmlRoot ( "IdentityData", Namespace = "http://financnasprava.sk/ekasa/udaje/schema/v2" )]
+[XmlRoot("IdentityData", Namespace = "http://financnasprava.sk/ekasa/udaje/schema/v2")]
 public class IdentityData
 {
     public string? Dic { get; set; }

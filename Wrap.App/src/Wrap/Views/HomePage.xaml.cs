@@ -1,7 +1,4 @@
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Layouts;
-using System.Timers;
-using Wrap.ViewModels;
 
 namespace Wrap.Views;
 

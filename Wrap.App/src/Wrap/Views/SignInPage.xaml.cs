@@ -1,5 +1,3 @@
-using Wrap.ViewModels;
-
 namespace Wrap.Views;
 
 public partial class SignInPage : BaseContentPage
