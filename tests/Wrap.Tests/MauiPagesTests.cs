@@ -24,6 +24,16 @@ public class MauiPagesTests
         send.Invoke(tap, new object?[] { view, null });
     }
 
+    /// <summary>
+    /// Waits up to five seconds for the shell to show a page of type T: the tap's continuation
+    /// runs on the test runner's scheduler, which other tests may keep busy.
+    /// </summary>
+    private static async Task WaitForPage<T>(Shell shell)
+    {
+        for (var i = 0; i < 100 && shell.CurrentPage is not T; i++)
+            await Task.Delay(50);
+    }
+
     /// <summary>The shell the app creates, as the platform opens its window.</summary>
     private static Shell OpenShell()
     {
@@ -42,7 +52,7 @@ public class MauiPagesTests
         Tap(tile);
 
         Assert.Equal(0.5f, tile.BackgroundColor.Alpha);
-        await Task.Delay(500);
+        await WaitForPage<SignInPage>(shell);
         Assert.Equal(original, tile.BackgroundColor);
         Assert.Equal("//HomePage/SignInPage", shell.CurrentState.Location.OriginalString);
         Assert.IsType<SignInPage>(shell.CurrentPage);
@@ -63,7 +73,7 @@ public class MauiPagesTests
 
         var unset = Find<Frame>(home, f => f.BackgroundColor == null);
         Tap(unset);
-        await Task.Delay(500);
+        await WaitForPage<SarahSetupPage>(shell);
         Assert.Null(unset.BackgroundColor);
         Assert.IsType<SarahSetupPage>(shell.CurrentPage);
     }
@@ -78,7 +88,7 @@ public class MauiPagesTests
         var layout = (Layout)home.Content;
 
         ((SwipeGestureRecognizer)layout.GestureRecognizers[0]).SendSwiped(layout, SwipeDirection.Right);
-        await Task.Delay(200);
+        await WaitForPage<StartPage>(shell);
 
         Assert.Equal("//StartPage", shell.CurrentState.Location.OriginalString);
         Assert.IsType<StartPage>(shell.CurrentPage);
