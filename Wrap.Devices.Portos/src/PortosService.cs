@@ -1478,8 +1478,7 @@ namespace Wrap.Devices.Portos
                 { 
                     if ((resultData?.Request?.Data?.ReceiptNumber ?? 0)> 0)
                     {
-                        // The receipt number goes through uint before int.
-                        result.DocumentNo = (int)(uint)(resultData?.Request?.Data?.ReceiptNumber ?? 0);
+                        result.DocumentNo = (int)(resultData?.Request?.Data?.ReceiptNumber ?? 0);
                         result.DocumentDate = (resultData?.Request?.Data?.IssueDate).ToDateTime(DateTime.Now);
                         result.EKasaData = new EKasaData(EKasaSaleMode.ParagonFolled, null, resultData?.Response?.Data?.Id, resultData?.Request?.Data?.OKP);
                         return result;
@@ -1517,7 +1516,7 @@ namespace Wrap.Devices.Portos
                 {
                     if ((resultData?.Request?.Data?.ReceiptNumber ?? 0) > 0)
                     {
-                        result.DocumentNo = (int)(uint)(resultData?.Request?.Data?.ReceiptNumber ?? 0);
+                        result.DocumentNo = (int)(resultData?.Request?.Data?.ReceiptNumber ?? 0);
                         result.DocumentDate = (resultData?.Request?.Data?.IssueDate).ToDateTime(DateTime.Now);
                         result.EKasaData = new EKasaData(EKasaSaleMode.ParagonFolled, null, resultData?.Response?.Data?.Id, resultData?.Request?.Data?.OKP);
                         return result;
