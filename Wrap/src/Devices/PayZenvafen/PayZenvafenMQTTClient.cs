@@ -414,7 +414,7 @@ internal class PayZenvafenMQTTClient : IDisposable
 
     private X509Certificate2Collection LoadCaBundleFromResource(string resourceName)
     {
-        // resourceName je napr. "Lib.PayZenvafen.Resources.PayZenvafen-CA.pem"
+        // resourceName je napr. "Wrap.Devices.PayZenvafen.Resources.PayZenvafen-CA.pem"
         var assembly = Assembly.GetExecutingAssembly();
         // The resource name must be the full manifest name including the default namespace and
         // folder path.
