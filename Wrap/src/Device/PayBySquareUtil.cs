@@ -348,7 +348,7 @@ namespace Wrap.Device
 
             // 2) CRC32 (little endian)
             uint crc = Crc32.Compute(dataBytes);
-            byte[] crcBytes;
+            byte[] crcAndData;
             using (var ms = new MemoryStream())
             {
                 // BitConverter uses the machine's byte order. The decoder reads the value back
@@ -359,11 +359,11 @@ namespace Wrap.Device
                 // with the text. DecodePayBySquare relies on this order: it decompresses first and
                 // only then splits off the first 4 bytes.
                 ms.Write(dataBytes, 0, dataBytes.Length);
-                crcBytes = ms.ToArray();
+                crcAndData = ms.ToArray();
             }
 
             // 3) LZMA SDK raw blok
-            var lzmaSdkBytes = LzmaCompressWithHeader(crcBytes);
+            var lzmaSdkBytes = LzmaCompressWithHeader(crcAndData);
 
             // 4) By Square prefix (0x0000)
             var byBytes = new byte[2]; // 0x00 0x00
@@ -513,19 +513,19 @@ namespace Wrap.Device
             Buffer.BlockCopy(bySquareBytes, 2, lzmaSdkBytes, 0, lzmaSdkBytes.Length);
 
             // 3. Dekomprimovanie LZMA
-            byte[] crcBytes = LzmaDecompressWithHeader(lzmaSdkBytes);
+            byte[] crcAndData = LzmaDecompressWithHeader(lzmaSdkBytes);
 
             // 4. Oddelenie CRC32 (prvé 4 bajty sú CRC32 v litle endian)
-            if (crcBytes.Length < 4)
+            if (crcAndData.Length < 4)
                 throw new InvalidOperationException("Dekomprimované dáta sú príliš krátke na to, aby obsahovali CRC32.");
 
             byte[] crcReceivedBytes = new byte[4];
-            Buffer.BlockCopy(crcBytes, 0, crcReceivedBytes, 0, 4);
+            Buffer.BlockCopy(crcAndData, 0, crcReceivedBytes, 0, 4);
             uint crcReceived = BitConverter.ToUInt32(crcReceivedBytes, 0);
 
             // Oddelenie payBySquare dát (zostáva po odstránení CRC32)
-            byte[] dataBytes = new byte[crcBytes.Length - 4];
-            Buffer.BlockCopy(crcBytes, 4, dataBytes, 0, dataBytes.Length);
+            byte[] dataBytes = new byte[crcAndData.Length - 4];
+            Buffer.BlockCopy(crcAndData, 4, dataBytes, 0, dataBytes.Length);
 
             // 5. Kontrola CRC32
             uint crcCalculated = Crc32.Compute(dataBytes);

@@ -46,8 +46,6 @@ internal static class PaymeHtml
         string owner = WebUtility.HtmlEncode(creditorName);
         string reference = WebUtility.HtmlEncode(referencia ?? "");
         string ibanHtml = WebUtility.HtmlEncode(formattedIban);
-        string linkHtml = WebUtility.HtmlEncode(paymeUrl);
-        string linkHtmlBySquare = WebUtility.HtmlEncode(payBySquare ?? "");
 
         var sb = new StringBuilder();
         sb.AppendLine("<!doctype html>");
