@@ -272,9 +272,9 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendRAWData:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] dataArg0 = data.CreateByteArray();
+					byte[] rawData = data.CreateByteArray();
 					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
-					SendRAWData(dataArg0, callback);
+					SendRAWData(rawData, callback);
 					reply.WriteNoException();
 					return true;
 				}
@@ -355,15 +355,15 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintBarCode:
 				{
 					data.EnforceInterface(descriptor);
-					string dataArg0 = data.ReadString();
+					string barcodeData = data.ReadString();
 					int symbology = data.ReadInt();
 					int height = data.ReadInt();
 					int width = data.ReadInt();
 					int textposition = data.ReadInt();
 					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
-					PrintBarCode(dataArg0, symbology, height, width, textposition, callback);
+					PrintBarCode(barcodeData, symbology, height, width, textposition, callback);
 					reply.WriteNoException();
-					data.WriteString(dataArg0);
+					data.WriteString(barcodeData);
 					data.WriteInt(symbology);
 					data.WriteInt(height);
 					data.WriteInt(width);
@@ -373,13 +373,13 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionPrintQRCode:
 				{
 					data.EnforceInterface(descriptor);
-					string dataArg0 = data.ReadString();
+					string qrData = data.ReadString();
 					int modulesize = data.ReadInt();
 					int errorlevel = data.ReadInt();
 					ICallback callback = ICallbackStub.AsInterface(data.ReadStrongBinder());
-					PrintQRCode(dataArg0, modulesize, errorlevel, callback);
+					PrintQRCode(qrData, modulesize, errorlevel, callback);
 					reply.WriteNoException();
-					data.WriteString(dataArg0);
+					data.WriteString(qrData);
 					data.WriteInt(modulesize);
 					data.WriteInt(errorlevel);
 					return true;
@@ -453,11 +453,11 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionTax:
 				{
 					data.EnforceInterface(descriptor);
-					byte[] dataArg0 = data.CreateByteArray();
+					byte[] taxData = data.CreateByteArray();
 					// This call alone takes an ITax callback rather than ICallback, so it is
 					// unwrapped with that interface's stub.
 					ITax callback = ITaxStub.AsInterface(data.ReadStrongBinder());
-					Tax(dataArg0, callback);
+					Tax(taxData, callback);
 					reply.WriteNoException();
 					return true;
 				}
@@ -507,11 +507,11 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDString:
 				{
 					data.EnforceInterface(descriptor);
-					string dataArg0 = data.ReadString();
+					string lcdText = data.ReadString();
 					// The display calls take an ILcdCallback, a different callback interface from
 					// the printing calls.
 					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
-					SendLCDString(dataArg0, callback);
+					SendLCDString(lcdText, callback);
 					reply.WriteNoException();
 					data.WriteStrongBinder(callback != null ? callback.AsBinder() : null);
 					return true;
@@ -575,13 +575,13 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDFillString:
 				{
 					data.EnforceInterface(descriptor);
-					string data_ = data.ReadString();
+					string lcdText = data.ReadString();
 					int size = data.ReadInt();
 					// The bool is read after size because the Proxy writes size first. The two
 					// must keep the same order.
 					bool fill = (0 != data.ReadInt());
 					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
-					SendLCDFillString(data_, size, fill, callback);
+					SendLCDFillString(lcdText, size, fill, callback);
 					reply.WriteNoException();
 					data.WriteInt(size);
 					data.WriteInt(fill ? 1 : 0);
@@ -591,10 +591,10 @@ namespace Woyou.Aidlservice.Jiuiv5
 				case TransactionSendLCDMultiString:
 				{
 					data.EnforceInterface(descriptor);
-					string[] text_ = data.CreateStringArray();
+					string[] texts = data.CreateStringArray();
 					int[] align = data.CreateIntArray();
 					ILcdCallback callback = ILcdCallbackStub.AsInterface(data.ReadStrongBinder());
-					SendLCDMultiString(text_, align, callback);
+					SendLCDMultiString(texts, align, callback);
 					reply.WriteNoException();
 					data.WriteStrongBinder(callback != null ? callback.AsBinder() : null);
 					return true;
